@@ -1,0 +1,9 @@
+namespace Zalrivel.Sitefinity.Utils
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class Resources
+    {
+    }
+}

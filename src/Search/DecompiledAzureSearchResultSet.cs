@@ -1,0 +1,139 @@
+using Microsoft.Azure.Search.Models;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Telerik.Sitefinity.Search.Facets;
+using Telerik.Sitefinity.Services.Search.Data;
+using Telerik.Sitefinity.Services.Search.Model;
+using Telerik.Sitefinity.Services.Search.Publishing;
+using Document = Microsoft.Azure.Search.Models.Document;
+namespace Zalrivel.Sitefinity.Utils.Search
+{
+public class DecompiledAzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumerable
+{
+    private const string OldPreTag = "<em>";
+
+    private const string NewPreTag = "<strong class=\"sfHighlight\">";
+
+    private const string OldPostTag = "</em>";
+
+    private const string NewPostTag = "</strong>";
+
+    private readonly DocumentSearchResult<Document> documentSearchResult;
+
+    private const string SearchResultsSeparator = ", ";
+
+    public int HitCount
+    {
+        get
+        {
+            if (!documentSearchResult.Count.HasValue)
+            {
+                return 0;
+            }
+            // When the count was not requested it is null and this returns 0.
+            return (int)documentSearchResult.Count.Value;
+        }
+    }
+
+    /// <summary>
+    /// Returns a new empty dictionary on every access, so no facets are ever reported.
+    /// </summary>
+    public IDictionary<string, IList<FacetResponse>> Facets => new Dictionary<string, IList<FacetResponse>>();
+
+    public DecompiledAzureSearchResultSet(DocumentSearchResult<Document> response)
+    {
+        documentSearchResult = response;
+    }
+
+    public IEnumerator<IDocument> GetEnumerator()
+    {
+        return documentSearchResult.Results.Select((SearchResult<Document> p) => GetDocumentWithAdditionalFields(p)).Cast<IDocument>().GetEnumerator();
+    }
+
+    IEnumerator IEnumerable.GetEnumerator()
+    {
+        return GetEnumerator();
+    }
+
+    private IDocument GetDocumentWithAdditionalFields(SearchResult<Document> searchResult)
+    {
+        List<IField> list = new List<IField>();
+        // The Azure Document type is a Dictionary<string, object>, and the cast gives access to
+        // its keys and values.
+        foreach (string key in ((Dictionary<string, object>)(object)searchResult.Document).Keys)
+        {
+            Field value = new Field
+            {
+                Name = key,
+                Value = ((Dictionary<string, object>)(object)searchResult.Document)[key]
+            };
+            list.Add(value);
+        }
+        list.Add(new Field
+        {
+            Name = "Score",
+            Value = searchResult.Score
+        });
+        List<string> suggestions = null;
+        string highlights = GetHighlights(searchResult, out suggestions);
+        list.Add(new Field
+        {
+            Name = "HighLighterResult",
+            Value = highlights
+        });
+        list.Add(new Field
+        {
+            Name = "SuggestionsField",
+            Value = suggestions
+        });
+        return new Telerik.Sitefinity.Services.Search.Model.Document(list, "IdentityField");
+    }
+
+    private string GetHighlights(SearchResult<Document> searchResult, out List<string> suggestions)
+    {
+        // Always set to a list, even with no highlights, so the SuggestionsField value is never
+        // null.
+        suggestions = new List<string>();
+        string text = string.Empty;
+        if (searchResult.Highlights != null)
+        {
+            foreach (string key in searchResult.Highlights.Keys)
+            {
+                // Adds the separator only before the second and later fields, so the text never
+                // starts with ", ".
+                if (!string.IsNullOrEmpty(text))
+                {
+                    text += ", ";
+                }
+                IList<string> source = searchResult.Highlights[key];
+                List<string> source2 = new List<string>();
+                foreach (string item in source)
+                {
+                    // Suggestions are plain text. The highlight tags are removed and every
+                    // whitespace run becomes one space, so "<em>red</em>\n  car" gives "red car".
+                    string item2 = Regex.Replace(item.Replace("<em>", string.Empty).Replace("</em>", string.Empty), "\\s+", " ", RegexOptions.Multiline);
+                    suggestions.Add(item2);
+                    string highlightedContent = GetHighlightedContent(item);
+                    source2.Add(highlightedContent);
+                }
+                // Snippets of one field are joined with ", ". Fields are joined with the same
+                // separator above, so the result reads as one flat list.
+                text += source2.Aggregate((string i, string j) => i + ", " + j);
+            }
+        }
+        return text;
+    }
+
+    private string GetHighlightedContent(string content)
+    {
+        // Swaps the search service's <em> marks for a styled strong tag. Only the displayed text
+        // changes, and the suggestions are not affected.
+        content = content.Replace("<em>", "<strong class=\"sfHighlight\">");
+        content = content.Replace("</em>", "</strong>");
+        return content;
+    }
+}
+}

@@ -1,0 +1,44 @@
+using System;
+using Zalrivel.Sitefinity.Utils.Search.SpecialFields.Interfaces;
+using Telerik.Sitefinity.Publishing;
+
+namespace Zalrivel.Sitefinity.Utils.Search.SpecialFields
+{
+    /// <summary>
+    /// Indexes an address field's longitude as a double.
+    /// </summary>
+    public class AddressLngSpecialFieldReader : AddressSpecialFieldReader, IIndexSpecialFieldReader
+    {
+        #region Properties
+
+        public override string Suffix
+        {
+            get
+            {
+                return "_AddrLng";
+            }
+        }
+
+        public override Type IndexDataType
+        {
+            get
+            {
+                return typeof(double);
+            }
+        }
+
+        #endregion
+
+        public object GetDefault()
+        {
+            return 0.0;
+        }
+
+        public object GetValue(string field, WrapperObject wrapperObject, object dataItem)
+        {
+            var address = GetAddress(field, dataItem);
+            // Returns null, not the 0.0 default, when there is no address or no longitude.
+            return address == null ? (double?)null : address.Longitude;
+        }
+    }
+}

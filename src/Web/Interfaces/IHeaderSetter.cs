@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Net;
+using Zalrivel.Sitefinity.Utils.Web.Concrete;
+
+namespace Zalrivel.Sitefinity.Utils.Web.Interfaces
+{
+    public interface IHeaderSetter
+    {
+        /// <summary>
+        /// Applies each pair in the dictionary to the outgoing request as a header.
+        /// </summary>
+        void SetHeader(WebRequest request, IDictionary<string, string> headers);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Zalrivel.Sitefinity.Utils.Web.Interfaces
+{
+    public interface IMarkupHelper
+    {
+        /// <summary>
+        /// Turns markup into plain text.
+        /// </summary>
+        string StripHtml(string html);
+    }
+
+}

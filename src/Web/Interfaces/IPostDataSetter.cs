@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Net;
+using Zalrivel.Sitefinity.Utils.Web.Concrete;
+
+namespace Zalrivel.Sitefinity.Utils.Web.Interfaces
+{
+    public interface IPostDataSetter
+    {
+        /// <summary>
+        /// Writes the pairs into the request as its posted body.
+        /// </summary>
+        void SetPostData(WebRequest request, IDictionary<string, string> data);
+    }
+}

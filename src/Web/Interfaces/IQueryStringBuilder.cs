@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Zalrivel.Sitefinity.Utils.Web.Models;
+
+namespace Zalrivel.Sitefinity.Utils.Web.Interfaces
+{
+    public interface IQueryStringBuilder
+    {
+        /// <summary>
+        /// Returns url with the given pairs set in its query string.
+        /// </summary>
+        string GetNewUrl(string url, IDictionary<string, string> data);
+    }
+}
