@@ -50,6 +50,11 @@ namespace Zalrivel.Sitefinity.Utils.Pages
         /// Stored alternative URLs may or may not carry a leading tilde, so both forms are
         /// compared; the url passed in is used as is, without trimming or lower-casing.
         /// </summary>
+        public IQueryable<PageNode> FindByUrlName(string urlName)
+        {
+            return _pages.GetPageNodes().Where(x => string.Equals(x.UrlName, urlName, StringComparison.OrdinalIgnoreCase));
+        }
+
         public PageNode FindByOtherUrls(string url)
         {
             string urlTilde = "~" + url;

@@ -1,4 +1,4 @@
-using Microsoft.Azure.Search.Models;
+using Azure.Search.Documents.Models;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,7 +8,7 @@ using Telerik.Sitefinity.Search.Facets;
 using Telerik.Sitefinity.Services.Search.Data;
 using Telerik.Sitefinity.Services.Search.Model;
 using Telerik.Sitefinity.Services.Search.Publishing;
-using Document = Microsoft.Azure.Search.Models.Document;
+using Document = Azure.Search.Documents.Models.SearchDocument;
 namespace Zalrivel.Sitefinity.Utils.Search
 {
 public class DecompiledAzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumerable
@@ -21,7 +21,9 @@ public class DecompiledAzureSearchResultSet : IResultSet, IEnumerable<IDocument>
 
     private const string NewPostTag = "</strong>";
 
-    private readonly DocumentSearchResult<Document> documentSearchResult;
+    private readonly SearchResults<Document> documentSearchResult;
+
+    private readonly IEnumerable<FacetField> requestedFacets;
 
     private const string SearchResultsSeparator = ", ";
 
@@ -29,28 +31,54 @@ public class DecompiledAzureSearchResultSet : IResultSet, IEnumerable<IDocument>
     {
         get
         {
-            if (!documentSearchResult.Count.HasValue)
+            if (!documentSearchResult.TotalCount.HasValue)
             {
                 return 0;
             }
             // When the count was not requested it is null and this returns 0.
-            return (int)documentSearchResult.Count.Value;
+            return (int)documentSearchResult.TotalCount.Value;
         }
     }
 
     /// <summary>
     /// Returns a new empty dictionary on every access, so no facets are ever reported.
     /// </summary>
-    public IDictionary<string, IList<FacetResponse>> Facets => new Dictionary<string, IList<FacetResponse>>();
+    public IDictionary<string, IList<FacetResponse>> Facets
+    {
+        get
+        {
+            // Each requested facet gets the buckets the service returned for its field.
+            var facets = new Dictionary<string, IList<FacetResponse>>();
+            if (requestedFacets == null || documentSearchResult.Facets == null)
+            {
+                return facets;
+            }
+            foreach (FacetField facet in requestedFacets)
+            {
+                if (documentSearchResult.Facets.TryGetValue(facet.FieldName, out IList<FacetResult> buckets))
+                {
+                    facets[facet.FieldName] = buckets.Select(b => new FacetResponse
+                    {
+                        FacetKey = b.Value.ConvertResponseValueToString(facet.FieldType),
+                        Count = b.Count ?? 0,
+                        From = b.From.ConvertResponseValueToString(facet.FieldType),
+                        To = b.To.ConvertResponseValueToString(facet.FieldType)
+                    }).ToList();
+                }
+            }
+            return facets;
+        }
+    }
 
-    public DecompiledAzureSearchResultSet(DocumentSearchResult<Document> response)
+    public DecompiledAzureSearchResultSet(SearchResults<Document> response, IEnumerable<FacetField> facets)
     {
         documentSearchResult = response;
+        requestedFacets = facets;
     }
 
     public IEnumerator<IDocument> GetEnumerator()
     {
-        return documentSearchResult.Results.Select((SearchResult<Document> p) => GetDocumentWithAdditionalFields(p)).Cast<IDocument>().GetEnumerator();
+        return documentSearchResult.GetResults().Select((SearchResult<Document> p) => GetDocumentWithAdditionalFields(p)).Cast<IDocument>().GetEnumerator();
     }
 
     IEnumerator IEnumerable.GetEnumerator()

@@ -126,21 +126,21 @@ namespace Zalrivel.Sitefinity.Utils.Search
 
                 // When the policy says the exception should not be rethrown, execution falls
                 // through to the return below with searchResults still null.
-                if (Exceptions.HandleException(ex, ExceptionPolicyName.IgnoreExceptions))
+                if (Telerik.Sitefinity.Abstractions.Exceptions.HandleException(ex, ExceptionPolicyName.IgnoreExceptions))
                 {
                     throw;
                 }
             }
             catch (Exception ex)
             {
-                if (Exceptions.HandleException(ex, ExceptionPolicyName.IgnoreExceptions))
+                if (Telerik.Sitefinity.Abstractions.Exceptions.HandleException(ex, ExceptionPolicyName.IgnoreExceptions))
                 {
                     throw;
                 }
             }
             // The facets passed here are the requested ones, so the result set can map the facet
             // buckets returned back to the caller's FacetField list.
-            return new AzureSearchResultSet(searchResults.Value, searchOptions.Facets);
+            return new DecompiledAzureSearchResultSet(searchResults.Value, searchOptions.Facets);
         }
 
         private AzureSearchOptions BuildSearchParameters(ISearchQuery query, SearchOptions searchOptions)

@@ -5,7 +5,7 @@ using Zalrivel.Sitefinity.Utils.Locations;
 using Zalrivel.Sitefinity.Utils.Objects.Interfaces;
 using Zalrivel.Sitefinity.Utils.Search.Interfaces;
 using Zalrivel.Sitefinity.Utils.Web.Interfaces;
-using Microsoft.Azure.Search;
+using System.Collections.Specialized;
 using Ninject;
 using Telerik.Sitefinity.Abstractions;
 using Telerik.Sitefinity.Configuration;
@@ -20,7 +20,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
     /// </summary>
     public class ZalrivelAzureSearch : DecompiledAzureSearchService, IExtendedSearchService
     {
-        private readonly ISearchServiceClient _azureSearchClient;
+        private readonly NameValueCollection _azureSearchClient;
 
         public ZalrivelAzureSearch()
         {
@@ -90,9 +90,9 @@ namespace Zalrivel.Sitefinity.Utils.Search
             var suggesterName = indexName + "-suggester";
             // The admin key from configuration is sent as the api-key header, so this call runs
             // with admin rights.
-            var apiKey = this._azureSearchClient.SearchCredentials.ApiKey;
-            var serviceName = this._azureSearchClient.SearchServiceName;
-            var suffix = this._azureSearchClient.SearchDnsSuffix;
+            var apiKey = this._azureSearchClient[AzureServiceAdminKey];
+            var serviceName = this._azureSearchClient[AzureSearchServiceName];
+            var suffix = string.IsNullOrEmpty(this._azureSearchClient[SearchDnsSuffix]) ? "search.windows.net" : this._azureSearchClient[SearchDnsSuffix];
             var endpoint = "https://" + serviceName + "." + suffix + "/indexes/" + indexName + "/docs/autocomplete";
             // The default fields have to be part of the suggester's source fields. Otherwise the
             // request fails.
@@ -166,13 +166,9 @@ namespace Zalrivel.Sitefinity.Utils.Search
             base.CreateIndex(name, toEdit);
         }
 
-        private ISearchServiceClient GetClient()
+        private NameValueCollection GetClient()
         {
-            var searchConfig = Config.Get<SearchConfig>().SearchServices[ServiceName].Parameters;
-            var azureSearchServiceName = searchConfig[AzureSearchServiceName];
-            var serviceAdminKey = searchConfig[AzureServiceAdminKey];
-            SearchCredentials searchCredentials = new SearchCredentials(serviceAdminKey);
-            return new SearchServiceClient(azureSearchServiceName, searchCredentials);
+            return Config.Get<SearchConfig>().SearchServices[ServiceName].Parameters;
         }
     }
 }

@@ -5,7 +5,6 @@ using Telerik.Sitefinity.Model;
 using Telerik.Sitefinity.Taxonomies;
 using Telerik.Sitefinity.Taxonomies.Model;
 using Zalrivel.Sitefinity.Utils.Managers.Interfaces;
-using Zalrivel.Sitefinity.Utils.NinjectBindings;
 using Zalrivel.Sitefinity.Utils.Taxonomy.Interfaces;
 using Zalrivel.Sitefinity.Utils.Objects.Interfaces;
 

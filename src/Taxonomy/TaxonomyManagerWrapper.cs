@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Zalrivel.Sitefinity.Utils.NinjectBindings;
 using Zalrivel.Sitefinity.Utils.Taxonomy.Interfaces;
 using Telerik.Sitefinity.Taxonomies;
 using Telerik.Sitefinity.Taxonomies.Model;

@@ -1,4 +1,3 @@
-using Zalrivel.Sitefinity.Utils.NinjectBindings;
 using Zalrivel.Sitefinity.Utils.Taxonomy.Interfaces;
 
 namespace Zalrivel.Sitefinity.Utils.Taxonomy 

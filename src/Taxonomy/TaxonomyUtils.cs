@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Zalrivel.Sitefinity.Utils.NinjectBindings;
 using Zalrivel.Sitefinity.Utils.Taxonomy.Interfaces;
 using Telerik.Sitefinity.Taxonomies;
 using Telerik.Sitefinity.Taxonomies.Model;

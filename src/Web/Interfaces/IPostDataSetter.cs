@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Net;
-using Zalrivel.Sitefinity.Utils.Web.Concrete;
 
 namespace Zalrivel.Sitefinity.Utils.Web.Interfaces
 {

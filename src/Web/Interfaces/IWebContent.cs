@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Zalrivel.Sitefinity.Utils.Web.Models;
 
 namespace Zalrivel.Sitefinity.Utils.Web.Interfaces
 {

@@ -1,0 +1,26 @@
+#!/usr/bin/env bash
+# Installs what a new machine lacks, builds, starts the servers the tests need (SMTP and the
+# Azure Search stand-in, both on 127.0.0.1) and runs the tests under Mono.
+# Results: tests/results/results.xml. Usage: bash run-tests.sh [xunit.console options]
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
+
+need=()
+command -v mono >/dev/null || need+=(mono-complete)
+[ -x /usr/bin/python3 ] && /usr/bin/python3 -c 'import aiosmtpd' 2>/dev/null || need+=(python3 python3-aiosmtpd)
+command -v openssl >/dev/null || need+=(openssl)
+if [ ${#need[@]} -gt 0 ]; then
+    apt-get update -qq
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
+fi
+
+dotnet build tests/Zalrivel.Sitefinity.Utils.Tests.csproj -nologo -v q
+[ ! -f example/Example.csproj ] || dotnet build example/Example.csproj -nologo -v q
+
+source stubs/servers.sh
+start_servers
+
+mkdir -p tests/results
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+mono "$runner" tests/bin/Debug/Zalrivel.Sitefinity.Utils.Tests.dll -noshadow -xml tests/results/results.xml "$@"

@@ -1,0 +1,9 @@
+using System;
+
+namespace Zalrivel.Sitefinity.Utils.Data.Interfaces
+{
+	public interface IDefaultDynamicModuleProviderNameReader
+	{
+		string GetDefaultProviderName(Type dynamicModuleType);
+	}
+}

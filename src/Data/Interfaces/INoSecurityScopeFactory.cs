@@ -1,0 +1,10 @@
+using Telerik.Sitefinity.DynamicModules;
+
+namespace Zalrivel.Sitefinity.Utils.Data.Interfaces
+{
+    public interface INoSecurityScopeFactory
+    {
+        NoSecurityScope GetNoSecurityScope(DynamicModuleManager moduleManager);
+        NoSecurityScope GetNoSecurityScope();
+    }
+}

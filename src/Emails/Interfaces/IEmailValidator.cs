@@ -1,0 +1,7 @@
+namespace Zalrivel.Sitefinity.Utils.Emails.Interfaces
+{
+    public interface IEmailValidator
+    {
+        bool GetIsValid(string email);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Net.Mail;
+
+namespace Zalrivel.Sitefinity.Utils.Emails.Interfaces
+{
+    public interface ISmtpClientBuilder
+    {
+        SmtpClient GetClient(SmtpSettings smtpSettingsOverride = null);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zalrivel.Sitefinity.Utils.Emails.Interfaces
+{
+    public interface ISmtpSettingsAccessor
+    {
+        SmtpSettings Settings { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zalrivel.Sitefinity.Utils.Emails.Interfaces
+{
+    public interface IStringEmail
+    {
+        void SendStringEmail(StringEmailArgs args);
+    }
+}
