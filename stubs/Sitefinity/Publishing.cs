@@ -41,7 +41,11 @@ namespace Telerik.Sitefinity.Publishing
         public string Language { get; set; }
     }
 
-    /// <summary>The properties of one item that a pipe hands on.</summary>
+    /// <summary>
+    /// The properties of one item that a pipe hands on. It carries the wrapped item's own fields
+    /// from the start (its dynamic fields, else its public properties); a property the pipe sets
+    /// takes the place of the field of that name.
+    /// </summary>
     public class WrapperObject
     {
         private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
@@ -55,7 +59,12 @@ namespace Telerik.Sitefinity.Publishing
 
         public IEnumerable<string> PropertyNames => _properties.Keys;
 
-        public object GetProperty(string name) => _properties.TryGetValue(name, out var value) ? value : null;
+        public object GetProperty(string name)
+        {
+            if (_properties.TryGetValue(name, out var value)) return value;
+            if (WrappedObject is IDynamicFieldsContainer dynamicItem) return dynamicItem.GetValue<object>(name);
+            return WrappedObject?.GetType().GetProperty(name)?.GetValue(WrappedObject);
+        }
 
         /// <summary>Sets a property that the wrapper already has or adds it.</summary>
         public void SetOrAddProperty(string name, object value) => _properties[name] = value;
@@ -64,8 +73,9 @@ namespace Telerik.Sitefinity.Publishing
     }
 
     /// <summary>
-    /// Base of the inbound pipes: wraps each pushed item of its kind and hands the wrapper objects
-    /// on to <see cref="Output"/>.
+    /// Base of the inbound pipes: wraps each pushed item of its kind (the wrapper already shows the
+    /// item's fields when the pipe's overridable setters run) and hands the wrapper objects on to
+    /// <see cref="Output"/>.
     /// </summary>
     public abstract class InboundPipeBase<TItem> : IPipe where TItem : class
     {
@@ -216,8 +226,13 @@ namespace Telerik.Sitefinity.Publishing.Web.Services
             new PipeSettingsViewModel { ContentName = "Blog posts", PipeName = "ContentInboundPipe" }
         };
 
-        /// <summary>How many times a point was saved, for each provider.</summary>
-        public static int SaveCount { get; private set; }
+        private static readonly Dictionary<Guid, int> Saves = new Dictionary<Guid, int>();
+
+        /// <summary>How many times the point with this id was saved.</summary>
+        public static int SaveCount(Guid pointId)
+        {
+            lock (Points) return Saves.TryGetValue(pointId, out var count) ? count : 0;
+        }
 
         private static List<PublishingPointDetailViewModel> Provider(string providerName)
         {
@@ -265,7 +280,7 @@ namespace Telerik.Sitefinity.Publishing.Web.Services
                 var list = Provider(providerName);
                 list.RemoveAll(x => x.Id == context.Item.Id);
                 list.Add(Copy(context.Item));
-                SaveCount++;
+                Saves[context.Item.Id] = SaveCount(context.Item.Id) + 1;
                 return context;
             }
         }
