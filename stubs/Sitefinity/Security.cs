@@ -1,5 +1,6 @@
 // Stand-in for the host CMS (Telerik.Sitefinity): users, roles (per role provider), profiles,
-// authentication and claims, kept in memory. Passwords are stored hashed with the user's salt.
+// authentication and claims, kept in memory. Passwords are stored hashed with the user's salt and
+// the host's validation key, in the form the library's PasswordChanger writes.
 // Written from the library's callers; not the real product.
 using System;
 using System.Collections.Generic;
@@ -227,14 +228,22 @@ namespace Telerik.Sitefinity.Security
             user.SetLastPasswordChangedDate(DateTime.UtcNow);
         }
 
-        /// <summary>How a password is stored: clear, or the hash of the password and the salt.</summary>
+        /// <summary>
+        /// How a password is stored, as the library's password changer writes it: clear, encrypted, or
+        /// hashed, that is the HMAC-SHA1 of the password and the salt keyed with the validation key
+        /// (hex), or their plain Base64 when the key is "Auto".
+        /// </summary>
         internal static string HashPassword(string password, string salt, int format)
         {
             var text = password + salt;
             if (format == (int)MembershipPasswordFormat.Clear) return text;
-            using (var sha = SHA256.Create())
+            if (format == (int)MembershipPasswordFormat.Encrypted) return SecurityManager.EncryptData(text);
+            var data = Encoding.Unicode.GetBytes(text);
+            var key = Configuration.Environment.EnvironmentVariables.Current.GetValidationKey();
+            if (key == "Auto") return Convert.ToBase64String(data);
+            using (var hmac = new HMACSHA1(Utilities.Utility.HexToBytes(key)))
             {
-                return Convert.ToBase64String(sha.ComputeHash(Encoding.Unicode.GetBytes(text)));
+                return Convert.ToBase64String(hmac.ComputeHash(data));
             }
         }
     }
