@@ -128,11 +128,10 @@ namespace Telerik.Sitefinity.DynamicModules
             return Work.Add(item);
         }
 
+        /// <summary>The item with the id, or null (the library's wrapper relies on a null here).</summary>
         public DynamicContent GetDataItem(Type dynamicContentType, Guid id)
         {
-            var item = GetDataItems(dynamicContentType).FirstOrDefault(x => x.Id == id);
-            if (item == null) throw new ItemNotFoundException("No item with id " + id);
-            return item;
+            return GetDataItems(dynamicContentType).FirstOrDefault(x => x.Id == id);
         }
 
         public IQueryable<DynamicContent> GetDataItems(Type dynamicContentType)

@@ -133,7 +133,7 @@ namespace Telerik.Sitefinity.RecurrentRules
 
     /// <summary>
     /// Parses the iCalendar-style expression an event stores: DTSTART, DTEND and RRULE with FREQ
-    /// (DAILY, WEEKLY, MONTHLY, YEARLY), INTERVAL, COUNT and UNTIL.
+    /// (DAILY, WEEKLY, MONTHLY, YEARLY), INTERVAL, COUNT and UNTIL; false for what it cannot read.
     /// </summary>
     public class RecurrenceRuleBuilder
     {
@@ -146,32 +146,40 @@ namespace Telerik.Sitefinity.RecurrentRules
             DateTime? start = null, end = null, until = null;
             string frequency = null;
             int interval = 1, count = 0;
-            foreach (var rawLine in expression.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+            try
             {
-                var line = rawLine.Trim();
-                var colon = line.IndexOf(':');
-                if (colon < 0) continue;
-                var name = line.Substring(0, colon).Split(';')[0].ToUpperInvariant();
-                var value = line.Substring(colon + 1).Trim();
-                if (name == "DTSTART") start = ParseDate(value);
-                else if (name == "DTEND") end = ParseDate(value);
-                else if (name == "RRULE")
+                foreach (var rawLine in expression.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    foreach (var part in value.Split(';'))
+                    var line = rawLine.Trim();
+                    var colon = line.IndexOf(':');
+                    if (colon < 0) continue;
+                    var name = line.Substring(0, colon).Split(';')[0].ToUpperInvariant();
+                    var value = line.Substring(colon + 1).Trim();
+                    if (name == "DTSTART") start = ParseDate(value);
+                    else if (name == "DTEND") end = ParseDate(value);
+                    else if (name == "RRULE")
                     {
-                        var pair = part.Split('=');
-                        if (pair.Length != 2) continue;
-                        switch (pair[0].ToUpperInvariant())
+                        foreach (var part in value.Split(';'))
                         {
-                            case "FREQ": frequency = pair[1].ToUpperInvariant(); break;
-                            case "INTERVAL": interval = int.Parse(pair[1], CultureInfo.InvariantCulture); break;
-                            case "COUNT": count = int.Parse(pair[1], CultureInfo.InvariantCulture); break;
-                            case "UNTIL": until = ParseDate(pair[1]); break;
+                            var pair = part.Split('=');
+                            if (pair.Length != 2) continue;
+                            switch (pair[0].ToUpperInvariant())
+                            {
+                                case "FREQ": frequency = pair[1].ToUpperInvariant(); break;
+                                case "INTERVAL": interval = int.Parse(pair[1], CultureInfo.InvariantCulture); break;
+                                case "COUNT": count = int.Parse(pair[1], CultureInfo.InvariantCulture); break;
+                                case "UNTIL": until = ParseDate(pair[1]); break;
+                            }
                         }
                     }
                 }
             }
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
+            {
+                return false;
+            }
             if (start == null || start.Value == DateTime.MinValue || interval < 1) return false;
+            if (frequency != null && !new[] { "DAILY", "WEEKLY", "MONTHLY", "YEARLY" }.Contains(frequency)) return false;
             var occurrences = new List<DateTime>();
             var current = start.Value;
             for (int i = 0; occurrences.Count < MaxOccurrences; i++)
