@@ -72,6 +72,8 @@ namespace Zalrivel.Sitefinity.Utils.Taxonomy
             taxon.Title = name;
             taxon.Name = urlName;
             taxon.UrlName = urlName;
+            // Attached to this repository's taxonomy, which GetTaxon and GetAllTaxa filter by.
+            taxon.Taxonomy = GetTaxonomy();
 
             return taxon;
         }
