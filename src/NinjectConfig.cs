@@ -55,6 +55,7 @@ namespace Zalrivel.Sitefinity.Utils
             kernel.Rebind<BlogsManager>().ToMethod(x => BlogsManager.GetManager()).InTransientScope();
             kernel.Rebind<PageManager>().ToMethod(x => PageManager.GetManager()).InTransientScope();
             kernel.Rebind<DynamicModuleManager>().ToMethod(x => GetModuleManager(x)).InTransientScope();
+            kernel.Rebind<Telerik.Sitefinity.Data.ContentLinks.ContentLinksManager>().ToMethod(x => Telerik.Sitefinity.Data.ContentLinks.ContentLinksManager.GetManager()).InTransientScope();
             kernel.Rebind<ISearchService>().ToMethod(x => ServiceBus.ResolveService<ISearchService>()).InTransientScope();
             kernel.Rebind<ITypeResolutionService>().To<TypeResolutionService>().InTransientScope();
             kernel.Rebind<EventsManager>().ToMethod(x => EventsManager.GetManager()).InTransientScope();
