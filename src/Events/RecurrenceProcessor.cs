@@ -77,7 +77,7 @@ namespace Zalrivel.Sitefinity.Utils.Events
                 }
                 else
                 {
-                    if (endDate != null && evt.EventEnd != null && evt.EventEnd.Value.ToLocalTime() > endDate)
+                    if (endDate != null && (evt.EventEnd ?? evt.EventStart).ToLocalTime() > endDate)
                     {
                         continue;
                     }
