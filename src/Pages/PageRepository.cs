@@ -46,15 +46,15 @@ namespace Zalrivel.Sitefinity.Utils.Pages
                     == url);
         }
 
-        /// <summary>
-        /// Stored alternative URLs may or may not carry a leading tilde, so both forms are
-        /// compared; the url passed in is used as is, without trimming or lower-casing.
-        /// </summary>
         public IQueryable<PageNode> FindByUrlName(string urlName)
         {
             return _pages.GetPageNodes().Where(x => string.Equals(x.UrlName, urlName, StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>
+        /// Stored alternative URLs may or may not carry a leading tilde, so both forms are
+        /// compared; the url passed in is used as is, without trimming or lower-casing.
+        /// </summary>
         public PageNode FindByOtherUrls(string url)
         {
             string urlTilde = "~" + url;
