@@ -4,6 +4,9 @@ using Telerik.Sitefinity.Frontend;
 using Telerik.Sitefinity.Services.Search;
 using Zalrivel.Sitefinity.Utils.Search;
 
+// The host stand-in keeps its state in statics, as one site does: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Zalrivel.Sitefinity.Utils.Tests
 {
     /// <summary>

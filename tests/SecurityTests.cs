@@ -199,8 +199,8 @@ namespace Zalrivel.Sitefinity.Utils.Tests
         public void CurrentSiteFinder_BackendUsesTheCookieOthersTheContext()
         {
             var kernel = Host.Start();
-            var main = new Site { Name = "Main", IsDefault = true };
-            var second = new Site { Name = "Second" };
+            var main = new Telerik.Sitefinity.Multisite.Site { Name = "Main", IsDefault = true };
+            var second = new Telerik.Sitefinity.Multisite.Site { Name = "Second" };
             var sites = new MultisiteContext { CurrentSite = main };
             sites.Sites.Add(main);
             sites.Sites.Add(second);
