@@ -51,13 +51,12 @@ namespace Zalrivel.Sitefinity.Utils.Web
 
             WebRequest request = _webRequestFactory.GetWebRequest(url);
             request.Method = method;
+            _headerSetter.SetHeader(request, headers);
 
             if (method == "POST")
             {
                 _postDataSetter.SetPostData(request, data);
             }
-
-            _headerSetter.SetHeader(request, headers);
 
             using (WebResponse response = request.GetResponse())
             {
