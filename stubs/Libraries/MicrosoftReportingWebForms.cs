@@ -1,6 +1,7 @@
 // Stand-in for Microsoft.Reporting.WebForms (the SSRS ReportViewer control): the plain data types
 // that report models name (ReportViewer, ReportDataSource, ReportParameter,
-// SubreportProcessingEventArgs). Nothing is rendered.
+// SubreportProcessingEventArgs), with what a report model needs to hand over its data. Nothing is
+// rendered.
 using System;
 using System.Collections.Generic;
 
@@ -12,40 +13,26 @@ namespace Microsoft.Reporting.WebForms
 
     public class ReportDataSource
     {
-        public ReportDataSource()
-        {
-        }
-
         public ReportDataSource(string name, object value)
         {
             Name = name;
             Value = value;
         }
 
-        public string Name { get; set; }
+        public string Name { get; }
 
-        public object Value { get; set; }
+        public object Value { get; }
     }
 
     public class ReportParameter
     {
-        public ReportParameter()
-        {
-            Values = new List<string>();
-        }
-
-        public ReportParameter(string name, string value)
-            : this(name, new[] { value })
-        {
-        }
-
-        public ReportParameter(string name, string[] values)
+        public ReportParameter(string name, params string[] values)
         {
             Name = name;
-            Values = new List<string>(values ?? new string[0]);
+            Values = new List<string>(values);
         }
 
-        public string Name { get; set; }
+        public string Name { get; }
 
         public IList<string> Values { get; }
     }
@@ -55,14 +42,13 @@ namespace Microsoft.Reporting.WebForms
         public SubreportProcessingEventArgs(string reportPath, IList<ReportParameter> parameters)
         {
             ReportPath = reportPath;
-            Parameters = parameters ?? new List<ReportParameter>();
-            DataSources = new List<ReportDataSource>();
+            Parameters = parameters;
         }
 
         public string ReportPath { get; }
 
         public IList<ReportParameter> Parameters { get; }
 
-        public IList<ReportDataSource> DataSources { get; }
+        public IList<ReportDataSource> DataSources { get; } = new List<ReportDataSource>();
     }
 }
