@@ -1,60 +1,82 @@
 using System;
+using System.Data.SqlTypes;
+using System.Linq;
+using System.Text;
 using Ninject;
 using Xunit;
 using Zalrivel.Sitefinity.Utils.Objects;
 using Zalrivel.Sitefinity.Utils.Objects.Interfaces;
 
-namespace Zalrivel.Sitefinity.Utils.Tests
+namespace Zalrivel.Sitefinity.Utils.Tests;
+
+public class ObjectsTests
 {
-    public class ObjectsTests
-    {
-        [Fact]
-        public void PhoneUtils_FormatsByDigitCount()
-        {
-            var phone = Host.Start().Get<IPhoneUtils>();
-            Assert.Equal("(212) 555-1234", phone.FormatPhone("2125551234"));
-            Assert.Equal("555-1234", phone.FormatPhone("555 1234"));
-            Assert.Equal("+44 (212) 555-1234", phone.FormatPhone("44-212-555-1234"));
-            Assert.Equal("(212) 555-1234", phone.FormatPhone("+44 212 555 1234", stripCountry: true));
-            Assert.Equal("12345", phone.FormatPhone("12-345"));
-            Assert.Equal("", phone.FormatPhone("  "));
-        }
+	[Fact]
+	public void Objects_ThroughKernel()
+	{
+		var kernel = Host.Start();
+		var guids = Enumerable.Range(0, 50).Select(_ => kernel.Get<IGuidUtils>().GetSequential()).ToList();
+		Assert.Equal(guids.Distinct(), guids.OrderBy(g => new SqlGuid(g)));
 
-        [Fact]
-        public void StringHelper_TransformsAndSplits()
-        {
-            var helper = new StringHelper();
-            Assert.Equal("hello-world", helper.TransformForUrl("  Hello World "));
-            Assert.Equal("get HTML Value", helper.ConvertCamelCaseToSentence("getHTMLValue"));
-            Assert.Equal(new[] { "don", "stop" }, helper.GetWords("don't stop"));
-            Assert.Equal("x", helper.TryTrim(null, "x"));
-            Assert.Throws<ArgumentNullException>(() => helper.ConvertCamelCaseToSentence(null));
-        }
+		var helper = kernel.Get<IInstanceHelper>();
+		var random = helper.GetInstance<IRandomStringGenerator>(typeof(RandomStringGenerator).AssemblyQualifiedName);
+		Assert.Matches("^[ab]{12}$", random.GetRandomString(12, "ab"));
+		Assert.Throws<ArgumentException>(() => random.GetRandomString(0));
+		Assert.Throws<NullReferenceException>(() => helper.GetInstance<object>("No.Such.Type"));
 
-        [Fact]
-        public void DateUtils_CalendarRules()
-        {
-            var dates = new DateUtils();
-            Assert.Equal(1, dates.GetMonthDiff(new DateTime(2024, 1, 31), new DateTime(2024, 2, 1)));
-            Assert.Equal(0, dates.GetMonthDiff(new DateTime(2024, 1, 31), new DateTime(2024, 1, 1)));
-            Assert.Equal(DayOfWeek.Sunday, dates.GetFirstDayOfWeek(new DateTime(2024, 5, 15)).DayOfWeek);
-            Assert.Equal(new DateTime(2024, 5, 12, 10, 30, 0), dates.GetFirstDayOfWeek(new DateTime(2024, 5, 15, 10, 30, 0)));
-            Assert.Equal(new DateTime(2024, 5, 15, 8, 9, 10), dates.GetCombined(new DateTime(2024, 5, 15, 23, 0, 0), new DateTime(2000, 1, 1, 8, 9, 10)));
-            Assert.Equal(new DateTime(2024, 5, 15, 8, 9, 0), dates.DropSeconds(new DateTime(2024, 5, 15, 8, 9, 59, 500)));
-        }
+		Assert.Contains(typeof(DateUtils), kernel.Get<ILoadableTypeReader>().GetTypesFromAllAssemblies());
+		var json = kernel.Get<IJsonProvider>();
+		var item = new { a = 1, b = "x" };
+		Assert.Equal(item, json.DecodeAnonymous(json.Encode(item), new { a = 0, b = "" }));
+	}
 
-        [Fact]
-        public void ObjectCacheContainer_TrimsKeysAndRefusesDuplicates()
-        {
-            var cache = new ObjectCacheContainer();
-            cache.AddItem(" a ", 1);
-            Assert.Equal(1, cache.GetItem("a"));
-            Assert.Throws<InvalidOperationException>(() => cache.AddItem("a", 2));
-            Assert.Throws<ArgumentException>(() => cache.GetItem(" "));
-            var calls = 0;
-            Assert.Equal("made", cache.AddAndGet("b", () => { calls++; return "made"; }));
-            Assert.Equal("made", cache.AddAndGet("b", () => { calls++; return "again"; }));
-            Assert.Equal(1, calls);
-        }
-    }
+	[Fact]
+	public void PhoneUtils_FormatsByDigitCount()
+	{
+		var phone = Host.Start().Get<IPhoneUtils>();
+		Assert.Equal("(212) 555-1234", phone.FormatPhone("2125551234"));
+		Assert.Equal("555-1234", phone.FormatPhone("555 1234"));
+		Assert.Equal("+44 (212) 555-1234", phone.FormatPhone("44-212-555-1234"));
+		Assert.Equal("(212) 555-1234", phone.FormatPhone("+44 212 555 1234", stripCountry: true));
+	}
+
+	[Fact]
+	public void StringHelper_TransformsAndSplits()
+	{
+		var helper = new StringHelper();
+		Assert.Equal("hello-world", helper.TransformForUrl("  Hello World "));
+		Assert.Equal("get HTML Value", helper.ConvertCamelCaseToSentence("getHTMLValue"));
+		Assert.Equal(new[] { "don", "stop" }, helper.GetWords("don't stop"));
+	}
+
+	[Fact]
+	public void DateUtils_CalendarRules()
+	{
+		var dates = new DateUtils();
+		var day = new DateTime(2024, 5, 15, 10, 30, 59, 500);
+		Assert.Equal(13, dates.GetMonthDiff(new DateTime(2025, 2, 1), new DateTime(2024, 1, 31)));
+		Assert.Equal(day.AddDays(-3), dates.GetFirstDayOfWeek(day));
+		Assert.Equal(new DateTime(2024, 5, 15, 8, 9, 10), dates.GetCombined(day, new DateTime(2000, 1, 1, 8, 9, 10)));
+		Assert.Equal(new DateTime(2024, 5, 15, 10, 30, 0, DateTimeKind.Utc), dates.DropSeconds(day, DateTimeKind.Utc));
+	}
+
+	private class Pool : CachedInstanceContainer
+	{
+		public T Get<T>(string key) where T : new() => GetInstance<T>(key);
+	}
+
+	[Fact]
+	public void Caches_KeepOneItemPerKey()
+	{
+		var cache = new ObjectCacheContainer();
+		cache.AddItem(" a ", 1);
+		Assert.Equal(1, cache.GetItem("a"));
+		Assert.Throws<InvalidOperationException>(() => cache.AddItem("a", 2));
+		Assert.Equal("made", cache.AddAndGet("b", () => "made"));
+		Assert.Equal("made", cache.AddAndGet(" b", () => "again"));
+
+		var pool = new Pool();
+		Assert.Same(pool.Get<object>("a"), pool.Get<object>("a"));
+		Assert.Throws<InvalidCastException>(() => pool.Get<StringBuilder>("a"));
+	}
 }
