@@ -40,7 +40,7 @@ namespace Zalrivel.Sitefinity.Utils
                 return new List<Type>
                 {
                     typeof(DecompiledAzureSearchService),
-                    typeof(ZalrivelAzureSearch), typeof(QueryBuilderFactoryInstanceProvider)
+                    typeof(ZalrivelAzureSearch), typeof(QueryBuilderFactoryInstanceProvider), typeof(SMS.TextSenderInstanceProvider)
                 };
             }
         }
@@ -55,6 +55,7 @@ namespace Zalrivel.Sitefinity.Utils
             kernel.Rebind<BlogsManager>().ToMethod(x => BlogsManager.GetManager()).InTransientScope();
             kernel.Rebind<PageManager>().ToMethod(x => PageManager.GetManager()).InTransientScope();
             kernel.Rebind<DynamicModuleManager>().ToMethod(x => GetModuleManager(x)).InTransientScope();
+            kernel.Rebind<Telerik.Sitefinity.Data.ContentLinks.ContentLinksManager>().ToMethod(x => Telerik.Sitefinity.Data.ContentLinks.ContentLinksManager.GetManager()).InTransientScope();
             kernel.Rebind<ISearchService>().ToMethod(x => ServiceBus.ResolveService<ISearchService>()).InTransientScope();
             kernel.Rebind<ITypeResolutionService>().To<TypeResolutionService>().InTransientScope();
             kernel.Rebind<EventsManager>().ToMethod(x => EventsManager.GetManager()).InTransientScope();
@@ -62,6 +63,7 @@ namespace Zalrivel.Sitefinity.Utils
             // Resolved at activation time, so these yield the current request's objects and are
             // null or throw outside a request.
             kernel.Rebind<HttpContext>().ToMethod(x => HttpContext.Current).InTransientScope();
+            kernel.Rebind<HttpContextBase>().ToMethod(x => new HttpContextWrapper(HttpContext.Current)).InTransientScope();
             kernel.Rebind<HttpResponse>().ToMethod(x => HttpContext.Current.Response).InTransientScope();
             kernel.Rebind<HttpRequest>().ToMethod(x => HttpContext.Current.Request).InTransientScope();
             kernel.Rebind<RoleManager>().ToMethod(x => RoleManager.GetManager()).InTransientScope();
@@ -72,6 +74,7 @@ namespace Zalrivel.Sitefinity.Utils
             kernel.Rebind<SchedulingManager>().ToMethod(x => SchedulingManager.GetManager());
             kernel.Rebind<TaxonomyManager>().ToMethod(x => TaxonomyManager.GetManager()).InTransientScope();
             kernel.Rebind<VersionManager>().ToMethod(x => VersionManager.GetManager()).InTransientScope();
+            kernel.Rebind<Telerik.Sitefinity.Modules.GenericContent.ContentManager>().ToMethod(x => Telerik.Sitefinity.Modules.GenericContent.ContentManager.GetManager()).InTransientScope();
             // Returns the same kernel being configured, letting classes resolve further services
             // themselves.
             kernel.Rebind<IKernel>().ToMethod(x => kernel).InTransientScope();
@@ -94,6 +97,9 @@ namespace Zalrivel.Sitefinity.Utils
             // Binds AppDomain to the current domain so classes can take it as a dependency.
             kernel
                 .Bind<AppDomain>().ToMethod(x => AppDomain.CurrentDomain);
+
+            // The index installer widget gets the definitions that the loader finds.
+            kernel.Bind<Mvc.Controllers.ZalrivelIndexInstallerController>().ToSelf().WithConstructorArgument("definitions", x => x.Kernel.Get<IIndexInstallerDefinitionLoader>().GetAllDefinitions());
 
             // Bind anything known
             kernel.Bind(x => x

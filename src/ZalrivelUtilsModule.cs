@@ -76,6 +76,7 @@ namespace Zalrivel.Sitefinity.Utils
             Rebind<ContentManager>().ToMethod(x => ContentManager.GetManager()).InTransientScope();
             Rebind<PageManager>().ToMethod(x => PageManager.GetManager()).InTransientScope();
             Rebind<DynamicModuleManager>().ToMethod(x => DynamicModuleManager.GetManager()).InTransientScope();
+            Rebind<Telerik.Sitefinity.Data.ContentLinks.ContentLinksManager>().ToMethod(x => Telerik.Sitefinity.Data.ContentLinks.ContentLinksManager.GetManager()).InTransientScope();
 
             Rebind<HttpResponseBase>().To<HttpResponseWrapper>();
             Rebind<HttpRequestBase>().To<HttpRequestWrapper>();
@@ -113,6 +114,8 @@ namespace Zalrivel.Sitefinity.Utils
             Bind<IQueryBuilderFactory>().ToFactory(() => new QueryBuilderFactoryInstanceProvider());
             Bind<AppDomain>().ToMethod(x => AppDomain.CurrentDomain);
             Bind<ITextSenderFactory>().ToFactory(() => new TextSenderInstanceProvider());
+            // The index installer widget gets the definitions that the loader finds.
+            Bind<Mvc.Controllers.ZalrivelIndexInstallerController>().ToSelf().WithConstructorArgument("definitions", x => x.Kernel.Get<IIndexInstallerDefinitionLoader>().GetAllDefinitions());
             // Must run after the explicit bindings; any class added to this assembly is bound to
             // all its interfaces unless listed in Excluding.
             Kernel.Bind(from => from

@@ -23,6 +23,7 @@ namespace Zalrivel.Sitefinity.Utils.Data
   {
     private readonly DynamicModuleManager _moduleManager;
     private readonly IDynamicModuleUtils _dynamicModuleUtils;
+    [Ninject.Inject]
     public DynamicModuleManagerWrapper(IDynamicModuleUtils dynamicModuleUtils)
     {
       // This constructor takes the default provider's manager from Sitefinity instead of one

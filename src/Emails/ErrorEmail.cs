@@ -6,7 +6,7 @@ namespace Zalrivel.Sitefinity.Utils.Emails
 {
     public class ErrorEmail : EmailBase, IErrorEmail
     {
-        protected ErrorEmail(ISmtpClientBuilder builder, ISmtpSettingsAccessor settings) : base(builder, settings)
+        public ErrorEmail(ISmtpClientBuilder builder, ISmtpSettingsAccessor settings) : base(builder, settings)
         {
 
         }
