@@ -17,7 +17,7 @@ namespace Zalrivel.Sitefinity.Utils
         {
             var engine = new RazorGenerator.Mvc.PrecompiledMvcEngine(typeof(RazorGeneratorMvcStart).Assembly)
             {
-                UsePhysicalViewsIfNewer = HttpContext.Current.Request.IsLocal
+                UsePhysicalViewsIfNewer = HttpContext.Current?.Request.IsLocal == true
             };
 
             // Inserted first so precompiled views win over other engines.
