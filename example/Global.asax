@@ -1,0 +1,1 @@
+<%@ Application Inherits="Zalrivel.Example.Global" %>
