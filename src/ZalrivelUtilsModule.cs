@@ -114,6 +114,8 @@ namespace Zalrivel.Sitefinity.Utils
             Bind<IQueryBuilderFactory>().ToFactory(() => new QueryBuilderFactoryInstanceProvider());
             Bind<AppDomain>().ToMethod(x => AppDomain.CurrentDomain);
             Bind<ITextSenderFactory>().ToFactory(() => new TextSenderInstanceProvider());
+            // The index installer widget gets the definitions that the loader finds.
+            Bind<Mvc.Controllers.ZalrivelIndexInstallerController>().ToSelf().WithConstructorArgument("definitions", x => x.Kernel.Get<IIndexInstallerDefinitionLoader>().GetAllDefinitions());
             // Must run after the explicit bindings; any class added to this assembly is bound to
             // all its interfaces unless listed in Excluding.
             Kernel.Bind(from => from
