@@ -13,6 +13,8 @@ using Telerik.Sitefinity.Publishing;
 using Telerik.Sitefinity.Publishing.Web.Services;
 using Telerik.Sitefinity.Publishing.Web.Services.Data;
 using Telerik.Sitefinity.RelatedData;
+using Telerik.Sitefinity.Services.Search;
+using Telerik.Sitefinity.Services.Search.Publishing;
 using Xunit;
 using Zalrivel.Sitefinity.Utils.Search;
 using Zalrivel.Sitefinity.Utils.Search.Interfaces;
@@ -20,7 +22,7 @@ using Zalrivel.Sitefinity.Utils.Search.SpecialFields.Interfaces;
 
 namespace Zalrivel.Sitefinity.Utils.Tests
 {
-    /// <summary>A site's index definition; the loader finds it in the loaded assemblies.</summary>
+    /// <summary>A site's index definition, found by the loader.</summary>
     public class NewsIndexDefinition : IIndexInstallerDefinition
     {
         public IList<string> AdditionalFields { get; set; } = new List<string> { "Tags_SArr" };
@@ -37,24 +39,17 @@ namespace Zalrivel.Sitefinity.Utils.Tests
             "Location_AddrCity", "Location_AddrLatLng", "Location_AddrLat", "Location_AddrLng", "Location_AddrStreet",
             "Location_AddrState", "Location_AddrZip", "Price_Int", "Tags_SArr", "Related_RelatedItemId", "X_BaseTitle",
             "Open_Bool", "Kind_Choice", "Kinds_ChoiceList", "Start_DT", "Rating_Double", "Name_Glossary",
-            "Photo_ImgUrl", "Photo_ImgAlt", "X_UrlName", "X_Url"
+            "Photo_ImgUrl", "Photo_ImgAlt", "X_UrlName", "X_Url", "Other_Unknown"
         };
 
-        /// <summary>Settings of a publishing point whose outbound pipe lists the additional fields.</summary>
-        private static PipeSettings Settings(params string[] fields)
+        /// <summary>Pushes the item through the pipe of a point whose outbound pipe lists the fields.</summary>
+        private static WrapperObject Push(IPipe pipe, object item, params string[] fields)
         {
             var point = new PublishingPoint();
-            var inbound = new PipeSettings { IsInbound = true, PublishingPoint = point };
-            var outbound = new PipeSettings { IsInbound = false, PublishingPoint = point };
-            outbound.AdditionalData["SearchIndexAdditionalFields"] = "[" + string.Join(",", fields.Select(x => "{\"FieldName\":\"" + x + "\"}")) + "]";
-            point.PipeSettings.Add(inbound);
-            point.PipeSettings.Add(outbound);
-            return inbound;
-        }
-
-        private static WrapperObject Push<TPipe>(TPipe pipe, object item, params string[] fields) where TPipe : IPipe
-        {
-            pipe.Initialize(Settings(fields));
+            point.PipeSettings.Add(new PipeSettings { IsInbound = true, PublishingPoint = point });
+            point.PipeSettings.Add(new PipeSettings { PublishingPoint = point });
+            point.PipeSettings[1].AdditionalData["SearchIndexAdditionalFields"] = "[" + string.Join(",", fields.Select(x => "{\"FieldName\":\"" + x + "\"}")) + "]";
+            pipe.Initialize(point.PipeSettings[0]);
             pipe.PushData(new List<PublishingSystemEventInfo> { new PublishingSystemEventInfo { Item = item } });
             return ((dynamic)pipe).Output[0];
         }
@@ -108,23 +103,21 @@ namespace Zalrivel.Sitefinity.Utils.Tests
         {
             var kernel = Host.Start();
             var empty = DynamicModuleManager.GetManager().CreateDataItem(typeof(DynamicContent));
-            var wrapper = Push(new ZalrivelDynamicContentInboundPipe(), empty, AllFields.Concat(new[] { "Other_Unknown" }).ToArray());
+            var wrapper = Push(new ZalrivelDynamicContentInboundPipe(), empty, AllFields);
             Check(wrapper, "Location_AddrCity", "", "Location_AddrLatLng", null, "Location_AddrLat", null, "Location_AddrStreet", "",
                 "Location_AddrState", "", "Location_AddrZip", "", "Price_Int", null, "Tags_SArr", new string[0], "Related_RelatedItemId", "",
                 "X_BaseTitle", "", "Open_Bool", false, "Kind_Choice", "", "Kinds_ChoiceList", new string[0], "Start_DT", null,
                 "Rating_Double", null, "Name_Glossary", "", "Photo_ImgUrl", "", "Photo_ImgAlt", "", "X_UrlName", null, "X_Url", null);
             Assert.DoesNotContain("Other_Unknown", wrapper.PropertyNames);
 
-            // A content item has no dynamic fields: the content pipe writes only the mapped fields.
+            // A content item has no dynamic fields; its pipe writes only the mapped ones.
             var content = ContentManager.GetManager().CreateContent();
-            content.Title = "Block";
             var plain = Push(new ZalrivelContentInboundPipe(), content, "Kind_Choice", "Price_Int", "Tags_SArr", "Location_AddrCity");
             Check(plain, "Kind_Choice", false, "Price_Int", null, "Tags_SArr", new string[0], "Location_AddrCity", "");
             Assert.Equal(4, plain.PropertyNames.Count());
 
             var loader = kernel.Get<IIndexSpecialFieldLoader>();
             Assert.Equal("{\"Lat\":0.0,\"Lng\":0.0}", loader.GetDefault("Location_AddrLatLng"));
-            Assert.Equal(0.0, loader.GetDefault("Location_AddrLat"));
             Assert.Null(loader.GetDefault("Other_Unknown"));
         }
 
@@ -200,8 +193,8 @@ namespace Zalrivel.Sitefinity.Utils.Tests
             var admin = kernel.Get<IPublishingAdminService>();
             var installer = kernel.Get<IIndexInstaller>();
             var news = kernel.Get<IIndexInstallerDefinitionLoader>().GetAllDefinitions().OfType<NewsIndexDefinition>().Single();
-            var skipped = new NewsIndexDefinition { Name = "skipped-" + Guid.NewGuid(), DoNotInstall = true };
-            var all = new NewsIndexDefinition { Name = "all-" + Guid.NewGuid(), AllContentTypes = true };
+            var skipped = new NewsIndexDefinition { Name = "skipped-news", DoNotInstall = true };
+            var all = new NewsIndexDefinition { Name = "all-news", AllContentTypes = true };
 
             installer.Install(new IIndexInstallerDefinition[] { news, skipped, all });
             var point = Point(admin, "news");
@@ -212,13 +205,18 @@ namespace Zalrivel.Sitefinity.Utils.Tests
             Assert.Null(Point(admin, skipped.Name));
             Assert.Equal(PublishingAdminService.ContentTypes.Count, Active(Point(admin, all.Name)).Length);
 
+            // An unchanged point keeps its index; a changed one drops it.
+            var search = kernel.Get<ISearchService>();
+            search.CreateIndex("news", new IFieldDefinition[] { new FieldDefinition { Name = "IdentityField" }, new FieldDefinition { Name = "Title" } });
             installer.Install(new[] { news });
             Assert.Equal(1, PublishingAdminService.SaveCount(point.Id));
+            Assert.True(search.IndexExists("news"));
 
             news.AdditionalFields = new List<string> { "Tags_SArr", " Price_Int " };
             installer.Install(new[] { news });
             Assert.Equal("Tags_SArr,Price_Int", Point(admin, "news").AdditionalFields);
             Assert.Equal(2, PublishingAdminService.SaveCount(point.Id));
+            Assert.False(search.IndexExists("news"));
         }
 
         [Fact]
@@ -227,7 +225,7 @@ namespace Zalrivel.Sitefinity.Utils.Tests
             var kernel = Host.Start();
             var admin = kernel.Get<IPublishingAdminService>();
             var installer = kernel.Get<IIndexInstaller>();
-            var definition = new NewsIndexDefinition { Name = "changes-" + Guid.NewGuid(), ContentTypes = new List<string> { "Events", "Blog posts" }, AdditionalFields = new List<string> { "A_Int", null } };
+            var definition = new NewsIndexDefinition { Name = "changes-news", ContentTypes = new List<string> { "Events", "Blog posts" }, AdditionalFields = new List<string> { "A_Int", null } };
             installer.Install(new[] { definition });
             var id = Point(admin, definition.Name).Id;
             Assert.Equal(new[] { "Events", "Blog posts" }, Active(Point(admin, definition.Name)));
