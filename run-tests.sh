@@ -6,19 +6,12 @@ set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 
-need=()
-command -v mono >/dev/null || need+=(mono-complete)
-[ -x /usr/bin/python3 ] && /usr/bin/python3 -c 'import aiosmtpd' 2>/dev/null || need+=(python3 python3-aiosmtpd)
-command -v openssl >/dev/null || need+=(openssl)
-if [ ${#need[@]} -gt 0 ]; then
-    apt-get update -qq
-    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
-fi
+source stubs/servers.sh
+install_missing
 
 dotnet build tests/Zalrivel.Sitefinity.Utils.Tests.csproj -nologo -v q
 [ ! -f example/Example.csproj ] || dotnet build example/Example.csproj -nologo -v q
 
-source stubs/servers.sh
 start_servers
 
 mkdir -p tests/results

@@ -8,9 +8,10 @@ cd "$(dirname "$0")/.."
 export MONO_IOMAP=all DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 PORT=${PORT:-8085}
 
+source stubs/servers.sh
+install_missing
 dotnet build example/Example.csproj -nologo -v q
 
-source stubs/servers.sh
 if (exec 3<>"/dev/tcp/127.0.0.1/$SMTP_PORT") 2>/dev/null; then
     echo "An SMTP server already listens on 127.0.0.1:$SMTP_PORT; using the servers that run."
 else

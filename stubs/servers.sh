@@ -5,6 +5,18 @@
 export SMTP_PORT=${SMTP_PORT:-2525} SEARCH_PORT=${SEARCH_PORT:-9443} SEARCH_KEY=${SEARCH_KEY:-test-admin-key}
 export SMTP_MAILDIR=${SMTP_MAILDIR:-/tmp/zalrivel-maildir}
 
+# Installs what a new machine lacks (Debian packages): Mono, Python's aiosmtpd, openssl.
+install_missing() {
+    need=()
+    command -v mono >/dev/null || need+=(mono-complete)
+    [ -x /usr/bin/python3 ] && /usr/bin/python3 -c 'import aiosmtpd' 2>/dev/null || need+=(python3 python3-aiosmtpd)
+    command -v openssl >/dev/null || need+=(openssl)
+    if [ ${#need[@]} -gt 0 ]; then
+        apt-get update -qq
+        DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
+    fi
+}
+
 wait_port() {
     for _ in $(seq 1 100); do
         (exec 3<>"/dev/tcp/127.0.0.1/$1") 2>/dev/null && return 0
