@@ -41,7 +41,7 @@ public class DecompiledAzureSearchResultSet : IResultSet, IEnumerable<IDocument>
     }
 
     /// <summary>
-    /// Returns a new empty dictionary on every access, so no facets are ever reported.
+    /// Built anew on every access from the facets the service returned for the requested fields.
     /// </summary>
     public IDictionary<string, IList<FacetResponse>> Facets
     {
@@ -89,14 +89,14 @@ public class DecompiledAzureSearchResultSet : IResultSet, IEnumerable<IDocument>
     private IDocument GetDocumentWithAdditionalFields(SearchResult<Document> searchResult)
     {
         List<IField> list = new List<IField>();
-        // The Azure Document type is a Dictionary<string, object>, and the cast gives access to
-        // its keys and values.
-        foreach (string key in ((Dictionary<string, object>)(object)searchResult.Document).Keys)
+        // The Azure SearchDocument type is an IDictionary<string, object>, and the cast gives access
+        // to its keys and values.
+        foreach (string key in ((IDictionary<string, object>)searchResult.Document).Keys)
         {
             Field value = new Field
             {
                 Name = key,
-                Value = ((Dictionary<string, object>)(object)searchResult.Document)[key]
+                Value = ((IDictionary<string, object>)searchResult.Document)[key]
             };
             list.Add(value);
         }
