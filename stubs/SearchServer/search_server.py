@@ -396,7 +396,7 @@ class QueryParser:
             nodes = [("term", field, t.__eq__) for t in toks]
             return None if not nodes else nodes[0] if len(nodes) == 1 else (self.default, nodes)
         if wild == [len(chars) - 1] and chars[-1][0] == "*":
-            return ("term", field, text[:-1].lower().startswith)
+            return ("term", field, lambda t, p=text[:-1].lower(): t.startswith(p))
         rx = "".join((".*" if ch == "*" else ".") if w else re.escape(ch.lower()) for ch, w in chars)
         return ("term", field, re.compile(rx).fullmatch)
 
