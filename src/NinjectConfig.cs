@@ -55,7 +55,6 @@ namespace Zalrivel.Sitefinity.Utils
             kernel.Rebind<BlogsManager>().ToMethod(x => BlogsManager.GetManager()).InTransientScope();
             kernel.Rebind<PageManager>().ToMethod(x => PageManager.GetManager()).InTransientScope();
             kernel.Rebind<DynamicModuleManager>().ToMethod(x => GetModuleManager(x)).InTransientScope();
-            kernel.Rebind<Telerik.Sitefinity.Data.ContentLinks.ContentLinksManager>().ToMethod(x => Telerik.Sitefinity.Data.ContentLinks.ContentLinksManager.GetManager()).InTransientScope();
             kernel.Rebind<ISearchService>().ToMethod(x => ServiceBus.ResolveService<ISearchService>()).InTransientScope();
             kernel.Rebind<ITypeResolutionService>().To<TypeResolutionService>().InTransientScope();
             kernel.Rebind<EventsManager>().ToMethod(x => EventsManager.GetManager()).InTransientScope();
@@ -74,7 +73,6 @@ namespace Zalrivel.Sitefinity.Utils
             kernel.Rebind<SchedulingManager>().ToMethod(x => SchedulingManager.GetManager());
             kernel.Rebind<TaxonomyManager>().ToMethod(x => TaxonomyManager.GetManager()).InTransientScope();
             kernel.Rebind<VersionManager>().ToMethod(x => VersionManager.GetManager()).InTransientScope();
-            kernel.Rebind<Telerik.Sitefinity.Modules.GenericContent.ContentManager>().ToMethod(x => Telerik.Sitefinity.Modules.GenericContent.ContentManager.GetManager()).InTransientScope();
             // Returns the same kernel being configured, letting classes resolve further services
             // themselves.
             kernel.Rebind<IKernel>().ToMethod(x => kernel).InTransientScope();

@@ -76,7 +76,6 @@ namespace Zalrivel.Sitefinity.Utils
             Rebind<ContentManager>().ToMethod(x => ContentManager.GetManager()).InTransientScope();
             Rebind<PageManager>().ToMethod(x => PageManager.GetManager()).InTransientScope();
             Rebind<DynamicModuleManager>().ToMethod(x => DynamicModuleManager.GetManager()).InTransientScope();
-            Rebind<Telerik.Sitefinity.Data.ContentLinks.ContentLinksManager>().ToMethod(x => Telerik.Sitefinity.Data.ContentLinks.ContentLinksManager.GetManager()).InTransientScope();
 
             Rebind<HttpResponseBase>().To<HttpResponseWrapper>();
             Rebind<HttpRequestBase>().To<HttpRequestWrapper>();

@@ -206,6 +206,9 @@ namespace Telerik.Sitefinity.Data.ContentLinks
 
     public class ContentLinksManager : ManagerBase<ContentLinksDataProvider>
     {
+        /// <summary>A manager of the default provider (what a container builds).</summary>
+        public ContentLinksManager() : this(null, null) { }
+
         private ContentLinksManager(string providerName, string transactionName) : base(providerName, transactionName) { }
 
         protected override string DefaultProviderName => "OpenAccessContentLinksProvider";
