@@ -151,7 +151,7 @@ namespace Zalrivel.Sitefinity.Utils.Tests
             }
             finally
             {
-                AppDomain.Unload(domain);
+                // Not unloaded: unloading a domain under Mono 6.8 can crash the runtime later.
                 File.Delete(config);
             }
         }

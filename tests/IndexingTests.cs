@@ -125,17 +125,11 @@ namespace Zalrivel.Sitefinity.Utils.Tests
         [Fact]
         public void PagePipe_AddsParentPagesAndPageData()
         {
+            // Not unloaded afterwards: unloading a domain under Mono 6.8 can crash the runtime later.
             var site = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                site.SetData(".appVPath", "/shop");
-                site.DoCallBack(PagePipeInSite);
-                Assert.True(site.GetData("failure") == null, (string)site.GetData("failure"));
-            }
-            finally
-            {
-                AppDomain.Unload(site);
-            }
+            site.SetData(".appVPath", "/shop");
+            site.DoCallBack(PagePipeInSite);
+            Assert.True(site.GetData("failure") == null, (string)site.GetData("failure"));
         }
 
         private static void PagePipeInSite()

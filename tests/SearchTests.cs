@@ -138,7 +138,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
         }
         finally
         {
-            AppDomain.Unload(domain);
+            // Not unloaded: unloading a domain under Mono 6.8 can crash the runtime later.
             File.Delete(config);
         }
     }
