@@ -10,7 +10,6 @@ source stubs/servers.sh
 install_missing
 
 dotnet build tests/Zalrivel.Sitefinity.Utils.Tests.csproj -nologo -v q
-[ ! -f example/Example.csproj ] || dotnet build example/Example.csproj -nologo -v q
 
 start_servers
 
