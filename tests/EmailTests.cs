@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Mail;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using Ninject;
@@ -46,8 +49,12 @@ namespace Zalrivel.Sitefinity.Utils.Tests
                 Subject = "Template " + id,
                 TemplatePath = template
             }, new { Name = "Ada" });
-            File.Delete(template);
             Assert.Equal("Hello Ada", Mail.Find(m => m["Subject"] == "Template " + id).Body);
+            // Sending a template again reuses the template compiled the first time.
+            var loaded = AppDomain.CurrentDomain.GetAssemblies().Length;
+            kernel.Get<ITemplateEmail>().SendTemplateEmail(new TemplateEmailArgs { ToAddresses = { $"bo-{id}@example.test" }, TemplatePath = template }, new { Name = "Bo" });
+            File.Delete(template);
+            Assert.Equal(loaded, AppDomain.CurrentDomain.GetAssemblies().Length);
 
             var resource = kernel.Get<IEmbeddedResourceFactory>()
                 .CreateEmbeddedResource(typeof(EmailTests).Assembly, "Zalrivel.Sitefinity.Utils.Tests.Data.OrderReady.cshtml");
@@ -58,6 +65,9 @@ namespace Zalrivel.Sitefinity.Utils.Tests
                 Template = resource
             }, new { Name = "Ada", Number = 7 });
             Assert.Equal("<p>Dear Ada, order 7 is ready.</p>", Mail.Find(m => m["Subject"] == "Embedded " + id).Body);
+            loaded = AppDomain.CurrentDomain.GetAssemblies().Length;
+            kernel.Get<IEmbeddedTemplateEmail>().SendTemplateEmail(new EmbeddedTemplateEmailArgs { ToAddresses = { $"bo-{id}@example.test" }, Template = resource }, new { Name = "Bo", Number = 8 });
+            Assert.Equal(loaded, AppDomain.CurrentDomain.GetAssemblies().Length);
 
             kernel.Get<IErrorEmail>().SendErrorEmail("Error " + id, new List<string> { $"ops-{id}@example.test" }, new InvalidOperationException("Disk full"));
             Assert.StartsWith("System.InvalidOperationException: Disk full", Mail.Find(m => m["Subject"] == "Error " + id).Body);
@@ -76,6 +86,12 @@ namespace Zalrivel.Sitefinity.Utils.Tests
             Assert.Equal("Missing template path", noPath.Message);
             var noFile = Assert.Throws<ArgumentException>(() => kernel.Get<ITemplateEmail>().SendTemplateEmail(new TemplateEmailArgs { ToAddresses = to, TemplatePath = "/nonexistent/t.cshtml" }));
             Assert.Equal("Could not find template at /nonexistent/t.cshtml", noFile.Message);
+            // A mail server that cannot be reached fails the send once the retries are spent.
+            var closed = new TcpListener(IPAddress.Loopback, 0);
+            closed.Start();
+            var smtp = new SmtpSettings { Host = "127.0.0.1", Port = ((IPEndPoint)closed.LocalEndpoint).Port };
+            closed.Stop();
+            Assert.Throws<SmtpException>(() => kernel.Get<IStringEmail>().SendStringEmail(new StringEmailArgs { ToAddresses = to, Body = "b", SmtpSettingsOverride = smtp }));
 
             // A site whose SMTP profile names no sender address.
             var noSender = Site.Run(

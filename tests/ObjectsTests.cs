@@ -22,6 +22,8 @@ public class ObjectsTests
 		var random = helper.GetInstance<IRandomStringGenerator>(typeof(RandomStringGenerator).AssemblyQualifiedName);
 		Assert.Matches("^[ab]{12}$", random.GetRandomString(12, "ab"));
 		Assert.Throws<ArgumentException>(() => random.GetRandomString(0));
+		// Strings made one after another (within one tick) differ.
+		Assert.Equal(20, Enumerable.Range(0, 20).Select(_ => random.GetRandomString(16)).Distinct().Count());
 		Assert.Throws<NullReferenceException>(() => helper.GetInstance<object>("No.Such.Type"));
 
 		Assert.Contains(typeof(DateUtils), kernel.Get<ILoadableTypeReader>().GetTypesFromAllAssemblies());
@@ -38,6 +40,8 @@ public class ObjectsTests
 		Assert.Equal("555-1234", phone.FormatPhone("555 1234"));
 		Assert.Equal("+44 (212) 555-1234", phone.FormatPhone("44-212-555-1234"));
 		Assert.Equal("(212) 555-1234", phone.FormatPhone("+44 212 555 1234", stripCountry: true));
+		// No layout for 8 or 9 digits: none of them is dropped.
+		Assert.Equal("123456789", phone.FormatPhone("12-345-6789"));
 	}
 
 	[Fact]

@@ -106,9 +106,12 @@ public class PagesEventsTests
 		single.EventEnd = single.EventStart.AddHours(1);
 		var later = manager.CreateEvent();
 		later.EventStart = new DateTime(2024, 6, 3, 9, 0, 0, DateTimeKind.Utc);
+		var unparsable = manager.CreateEvent();
+		unparsable.IsRecurrent = true;
+		unparsable.RecurrenceExpression = "";
 		manager.SaveChanges();
 
-		var events = k.Get<IEventsManagerWrapper>().GetEvents().Where(x => new[] { weekly.Id, single.Id, later.Id }.Contains(x.Id)).ToList();
+		var events = k.Get<IEventsManagerWrapper>().GetEvents().Where(x => new[] { weekly.Id, single.Id, later.Id, unparsable.Id }.Contains(x.Id)).ToList();
 		var processor = k.Get<IRecurrenceProcessor>();
 		var result = processor.BuildEventsFromRecurrence(events, new DateTime(2024, 5, 10), new DateTime(2024, 5, 31));
 		Assert.Equal(new[] { 13, 15, 20, 27 }, result.Select(x => x.EventStart.Day));

@@ -115,7 +115,12 @@ namespace Zalrivel.Sitefinity.Utils.Tests
 
                 settings.ValidationKey = "Auto";
                 changer.ChangePassword(user, "Other-2");
-                Assert.Equal(Convert.ToBase64String(Encoding.Unicode.GetBytes("Other-2" + stored.Salt)), stored.Password);
+                using (var sha1 = SHA1.Create())
+                {
+                    Assert.Equal(Convert.ToBase64String(sha1.ComputeHash(Encoding.Unicode.GetBytes("Other-2" + stored.Salt))), stored.Password);
+                }
+                Assert.Equal(UserLoggingReason.Success, security.AuthenticateUser(null, user.UserName, "Other-2", false));
+                security.Logout();
 
                 Assert.Equal("pw" + "salt", changer.EncryptPassword("pw", "salt", MembershipPasswordFormat.Clear));
                 Assert.Throws<ArgumentNullException>(() => changer.ChangePassword(user, " "));

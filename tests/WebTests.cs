@@ -76,17 +76,21 @@ public class WebTests
 			Assert.Equal(2525, settings.Get<int>("smtp:port"));
 			Assert.Equal("anon", settings.Get("smtp:username", "anon"));
 			Assert.EndsWith("EmailTextSender,Zalrivel.Sitefinity.Utils", kernel.Get<Settings.Interfaces.IUtilsAppSettings>().SMSProviderClassPath);
+
+			// A value-less parameter and a repeated key are written back as they came.
+			InRequest("news/item", "t=1&t=2&flag&a%26b=c&page=2");
+			Assert.Equal("t=1&t=2&flag&a%26b=c", path.GetQueryString("page"));
 		}
 		finally { HttpContext.Current = null; }
 	}
 
-	public class Line { public int Qty { get; set; } public string Sku { get; set; } public DayOfWeek Day { get; set; } }
+	public class Line { public int Qty { get; set; } public string Sku { get; set; } public DayOfWeek Day { get; set; } public int? Size { get; set; } }
 
 	[Fact]
 	public void PostedData_ReadsTheFormOfAPost()
 	{
 		var kernel = InRequest("order", "", "n=7&n=x&flag=true&tags=a&tags=&l.index=0&l.index=k"
-			+ "&l[0].Qty=2&l[0].Sku=A1&l[0].Day=Monday&l[k].Qty=bad&l[k].Sku=B2");
+			+ "&l[0].Qty=2&l[0].Sku=A1&l[0].Day=Monday&l[0].Size=40&l[k].Qty=bad&l[k].Sku=B2");
 		try
 		{
 			var helper = kernel.Get<IPostedDataHelper>();
@@ -97,8 +101,8 @@ public class WebTests
 			Assert.True(helper.GetBool(data, "flag"));
 			Assert.Equal(new[] { "a", "-" }, helper.GetStringArray(data, "tags", "-"));
 			var lines = helper.GetComplexObjectList<Line>(data, "l");
-			Assert.Equal((2, "A1", DayOfWeek.Monday), (lines[0].Qty, lines[0].Sku, lines[0].Day));
-			Assert.Equal((0, "B2"), (lines[1].Qty, lines[1].Sku));
+			Assert.Equal((2, "A1", DayOfWeek.Monday, (int?)40), (lines[0].Qty, lines[0].Sku, lines[0].Day, lines[0].Size));
+			Assert.Equal((0, "B2", (int?)null), (lines[1].Qty, lines[1].Sku, lines[1].Size));
 		}
 		finally { HttpContext.Current = null; }
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Mail;
+using System.Security.Cryptography;
 using System.Text;
 using Zalrivel.Sitefinity.Utils.Emails.Interfaces;
 using RazorEngine;
@@ -73,7 +74,7 @@ namespace Zalrivel.Sitefinity.Utils.Emails
                 SetEmails(oMsg.ReplyToList, new List<string> { args.ReplyTo });
             }
 
-            var oSmtp = _builder.GetClient(args.SmtpSettingsOverride);
+            using var oSmtp = _builder.GetClient(args.SmtpSettingsOverride);
 
             var maxRetries = 3;
             for (var count = 0; count <= maxRetries; count++)
@@ -82,7 +83,7 @@ namespace Zalrivel.Sitefinity.Utils.Emails
                 {
                     oSmtp.Send(oMsg);
                 }
-                catch
+                catch when (count < maxRetries)
                 {
                     continue;
                 }
@@ -98,7 +99,19 @@ namespace Zalrivel.Sitefinity.Utils.Emails
 
         protected virtual string GetBody(object model = null)
         {
-            return Razor.Parse(GetTemplateContent(), model, Guid.NewGuid().ToString());
+            var template = GetTemplateContent();
+            return Razor.Parse(template, model, GetTemplateKey(template).ToString());
+        }
+
+        /// <summary>
+        /// The same template gets the same key, so it is compiled once and then reused.
+        /// </summary>
+        protected static Guid GetTemplateKey(string template)
+        {
+            using (var md5 = MD5.Create())
+            {
+                return new Guid(md5.ComputeHash(Encoding.UTF8.GetBytes(template)));
+            }
         }
 
         private void SetEmails(MailAddressCollection collection, IList<string> source)

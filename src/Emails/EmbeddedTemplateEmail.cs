@@ -24,7 +24,7 @@ namespace Zalrivel.Sitefinity.Utils.Emails
 
 			if (key == null)
 			{
-				_key = Guid.NewGuid();
+				_key = GetTemplateKey(args.Template.GetString());
 			}
 			else
 			{

@@ -20,7 +20,9 @@ namespace Zalrivel.Sitefinity.Utils.Emails
                     return _settings;
                 }
 
-                _settings = new SmtpSettings
+                // Filled in a local and kept only once complete, so a concurrent or failed first read
+                // never leaves half-filled defaults in place.
+                var settings = new SmtpSettings
                 {
                     DefaultSenderEmailAddress = "noreply@mailer.example",
                     Host = "localhost",
@@ -30,17 +32,17 @@ namespace Zalrivel.Sitefinity.Utils.Emails
                 var senderProfile = SystemManager.GetNotificationService().GetSenderProfiles(new QueryParameters()).FirstOrDefault(x => x.IsDefault);
                 if (!(senderProfile is ISenderProfile profile))
                 {
-                    return _settings;
+                    return _settings = settings;
                 }
 
-                _settings.DefaultSenderEmailAddress = profile.CustomProperties["defaultSenderEmailAddress"];
-                _settings.EnableSSL = Convert.ToBoolean(profile.CustomProperties["useSSL"]);
-                _settings.Host = profile.CustomProperties["host"];
-                _settings.Password = profile.CustomProperties["password"];
-                _settings.Port = Convert.ToInt32(profile.CustomProperties["port"]);
-                _settings.UserName = profile.CustomProperties["username"];
+                settings.DefaultSenderEmailAddress = profile.CustomProperties["defaultSenderEmailAddress"];
+                settings.EnableSSL = Convert.ToBoolean(profile.CustomProperties["useSSL"]);
+                settings.Host = profile.CustomProperties["host"];
+                settings.Password = profile.CustomProperties["password"];
+                settings.Port = Convert.ToInt32(profile.CustomProperties["port"]);
+                settings.UserName = profile.CustomProperties["username"];
 
-                return _settings;
+                return _settings = settings;
             }
         }
     }

@@ -82,7 +82,7 @@ namespace Zalrivel.Sitefinity.Utils.Encryption
                 var decryptTransform = decryptor.CreateDecryptor(decryptor.Key, decryptor.IV);
 
                 inputStream.Flush();
-                using (var cryptStreamDecrypt = new CryptoStream(inputStream, decryptTransform, CryptoStreamMode.Read))
+                using (var cryptStreamDecrypt = new CryptoStream(inputStream, decryptTransform, CryptoStreamMode.Read, true))
                 {
                     var returnStream = new MemoryStream();
                     cryptStreamDecrypt.CopyTo(returnStream);

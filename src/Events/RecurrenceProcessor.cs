@@ -29,7 +29,11 @@ namespace Zalrivel.Sitefinity.Utils.Events
                 if (evt.IsRecurrent)
                 {
                     IRecurrenceDescriptor result = null;
-                    _ruleBuilder.TryParseRecurrenceExpression(evt.RecurrenceExpression, out result);
+                    // An event whose recurrence expression does not parse has no occurrences.
+                    if (!_ruleBuilder.TryParseRecurrenceExpression(evt.RecurrenceExpression, out result))
+                    {
+                        continue;
+                    }
 
                     foreach (var occurrence in result.Occurrences.ToList())
                     {

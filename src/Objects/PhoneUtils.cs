@@ -10,7 +10,7 @@ namespace Zalrivel.Sitefinity.Utils.Objects
 	{
         /// <summary>
         /// US-style layout from the digit count: 7 digits "555-1234", 10 digits "(212) 555-1234",
-        /// 12 digits "+44 (212) 555-1234". Fewer than 7 digits are returned bare.
+        /// 12 digits "+44 (212) 555-1234". Fewer than 7 digits, and 8 or 9 digits, are returned bare.
         /// </summary>
         public string FormatPhone(string phone, bool stripCountry=false)
 		{
@@ -23,7 +23,7 @@ namespace Zalrivel.Sitefinity.Utils.Objects
 			var numbersOnly = StripPhone(phone, stripCountry);
 			var length = numbersOnly.Length;
 
-			if (length < 7)
+			if (length < 7 || length == 8 || length == 9)
 			{
 				return numbersOnly;
 			}

@@ -12,9 +12,9 @@ namespace Zalrivel.Sitefinity.Utils.Objects
 
         public Random CreateRandom()
         {
-            // Seeded from the tick count, so Random objects created within the same tick produce
-            // the same sequence.
-            return CreateRandom(Environment.TickCount);
+            // Seeded from a new Guid, so Random objects created within the same tick still produce
+            // different sequences.
+            return CreateRandom(Guid.NewGuid().GetHashCode());
         }
     }
 }

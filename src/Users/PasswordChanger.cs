@@ -71,7 +71,12 @@ namespace Zalrivel.Sitefinity.Utils.Users
 
             string hashKey = EnvironmentVariables.Current.GetValidationKey();
             if (hashKey == "Auto")
-                return Convert.ToBase64String(inArray);
+            {
+                using (var sha1 = SHA1.Create())
+                {
+                    return Convert.ToBase64String(sha1.ComputeHash(inArray));
+                }
+            }
 
             var key = Utility.HexToBytes(hashKey);
             return Convert.ToBase64String(ComputeHash(inArray, key));

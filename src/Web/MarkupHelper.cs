@@ -16,7 +16,7 @@ namespace Zalrivel.Sitefinity.Utils.Web
         public string StripHtml(string html)
         {
             if (html == null) return null;
-            return Regex.Replace(html, "<.*?>", string.Empty);
+            return Regex.Replace(html, "<.*?>", string.Empty, RegexOptions.Singleline);
         }
     }
 }

@@ -89,22 +89,26 @@ namespace Zalrivel.Sitefinity.Utils.Web
             var context = HttpContext.Current;
 
             var lcExclude = exclude.Select(x => x.ToLower()).ToList();
-            // A value-less key has a null name in AllKeys and makes ToLower throw; keys are
-            // appended unencoded while values are URL-encoded.
-            var keys = context.Request.QueryString.AllKeys.Where(x => !lcExclude.Contains(x.ToLower())).ToList();
+            // Value-less parameters ("?flag") have a null key and are written back bare; a repeated
+            // key is written once for each of its values. Keys and values are URL-encoded.
+            var keys = context.Request.QueryString.AllKeys.Where(x => x == null || !lcExclude.Contains(x.ToLower())).ToList();
             var sb = new StringBuilder();
             var isFirst = true;
 
             foreach (var key in keys)
+            foreach (var value in context.Request.QueryString.GetValues(key))
             {
                 if (!isFirst)
                 {
                     sb.Append("&");
                 }
 
-                sb.Append(key);
-                sb.Append("=");
-                sb.Append(HttpUtility.UrlEncode(context.Request.QueryString[key]));
+                if (key != null)
+                {
+                    sb.Append(HttpUtility.UrlEncode(key));
+                    sb.Append("=");
+                }
+                sb.Append(HttpUtility.UrlEncode(value));
 
                 if (isFirst)
                     isFirst = false;

@@ -137,13 +137,15 @@ namespace Zalrivel.Sitefinity.Utils.Web
                         try
                         {
                             object value = null;
-                            if (prop.PropertyType.IsEnum)
+                            // A nullable property is filled through its underlying type.
+                            var type = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
+                            if (type.IsEnum)
                             {
-                                value = Enum.Parse(prop.PropertyType, s);
+                                value = Enum.Parse(type, s);
                             }
                             else
                             {
-                                value = Convert.ChangeType(s, prop.PropertyType);
+                                value = Convert.ChangeType(s, type);
                             }
                             prop.SetValue(obj, value);
                         }

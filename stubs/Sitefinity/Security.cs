@@ -231,7 +231,7 @@ namespace Telerik.Sitefinity.Security
         /// <summary>
         /// How a password is stored, as the library's password changer writes it: clear, encrypted, or
         /// hashed, that is the HMAC-SHA1 of the password and the salt keyed with the validation key
-        /// (hex), or their plain Base64 when the key is "Auto".
+        /// (hex), or their plain SHA-1 when the key is "Auto"; Base64 either way.
         /// </summary>
         internal static string HashPassword(string password, string salt, int format)
         {
@@ -240,10 +240,9 @@ namespace Telerik.Sitefinity.Security
             if (format == (int)MembershipPasswordFormat.Encrypted) return SecurityManager.EncryptData(text);
             var data = Encoding.Unicode.GetBytes(text);
             var key = Configuration.Environment.EnvironmentVariables.Current.GetValidationKey();
-            if (key == "Auto") return Convert.ToBase64String(data);
-            using (var hmac = new HMACSHA1(Utilities.Utility.HexToBytes(key)))
+            using (HashAlgorithm hash = key == "Auto" ? (HashAlgorithm)SHA1.Create() : new HMACSHA1(Utilities.Utility.HexToBytes(key)))
             {
-                return Convert.ToBase64String(hmac.ComputeHash(data));
+                return Convert.ToBase64String(hash.ComputeHash(data));
             }
         }
     }
