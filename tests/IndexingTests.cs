@@ -32,6 +32,9 @@ namespace Zalrivel.Sitefinity.Utils.Tests
         public bool DoNotInstall { get; set; }
     }
 
+    /// <summary>A base for definitions, which the loader passes over.</summary>
+    public abstract class IndexDefinitionBase : NewsIndexDefinition { }
+
     public class IndexingTests
     {
         private static readonly string[] AllFields =
@@ -110,11 +113,13 @@ namespace Zalrivel.Sitefinity.Utils.Tests
                 "Rating_Double", null, "Name_Glossary", "", "Photo_ImgUrl", "", "Photo_ImgAlt", "", "X_UrlName", null, "X_Url", null);
             Assert.DoesNotContain("Other_Unknown", wrapper.PropertyNames);
 
-            // A content item has no dynamic fields; its pipe writes only the mapped ones.
+            // A content item has no dynamic fields: the readers give their defaults, and its pipe
+            // adds the base properties as well.
             var content = ContentManager.GetManager().CreateContent();
-            var plain = Push(new ZalrivelContentInboundPipe(), content, "Kind_Choice", "Price_Int", "Tags_SArr", "Location_AddrCity");
-            Check(plain, "Kind_Choice", false, "Price_Int", null, "Tags_SArr", new string[0], "Location_AddrCity", "");
-            Assert.Equal(4, plain.PropertyNames.Count());
+            content.Title = "Plain";
+            var plain = Push(new ZalrivelContentInboundPipe(), content, "Kind_Choice", "Kinds_ChoiceList", "Related_RelatedItemId", "Price_Int", "Tags_SArr", "Location_AddrCity");
+            Check(plain, "Kind_Choice", "", "Kinds_ChoiceList", new string[0], "Related_RelatedItemId", "", "Price_Int", null,
+                "Tags_SArr", new string[0], "Location_AddrCity", "", "Title", "Plain");
 
             var loader = kernel.Get<IIndexSpecialFieldLoader>();
             Assert.Equal("{\"Lat\":0.0,\"Lng\":0.0}", loader.GetDefault("Location_AddrLatLng"));

@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Ninject;
 using Telerik.Sitefinity.Search;
 using Telerik.Sitefinity.Search.Facets;
@@ -98,6 +100,9 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
         Assert.Equal(2, Find("red", options: new SearchOptions(SearchType.Standard) { ScoringSettings = new SearchScoring { ScoringSetting = "nope" } }).HitCount);
         Assert.False(service.IndexExists(NewName()));
         Assert.True(service.IndexExists(_c.Index));
+        // A query naming no index fails at the service; the policy ignores that, so no results.
+        var none = service.Search(new SearchQuery { Text = "red", Take = 10 });
+        Assert.Equal((0, ""), (none.HitCount, Ids(none)));
     }
 
     [Fact]
@@ -114,7 +119,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
         var scoring = (IHasScoringSettings)service;
         Assert.Equal(new[] { index + "-scoring-profile" }, scoring.GetScoringSettings(index).Keys);
         scoring.AddScoringProfilesToIndex(index, scoring.GetScoringSettings(_c.Index));
-        Assert.Equal(new[] { _c.Index + "-scoring-profile" }, scoring.GetScoringSettings(index).Keys);
+        Assert.Equal(new[] { index + "-scoring-profile", _c.Index + "-scoring-profile" }, scoring.GetScoringSettings(index).Keys);
 
         var alias = NewName();
         service.RenameIndex(index, alias);
@@ -169,6 +174,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
         [SearchField("Price_Int")] public long Price { get; set; }
         [SearchField("Rating_Double")] public decimal Rating { get; set; } = 9;
         [SearchField("Missing")] public string Note { get; set; } = "note";
+        [SearchField("Year")] public string YearText { get; set; }
     }
 
     [Fact]
@@ -182,7 +188,9 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
         var and = kernel.Get<ISearchQueryHelper>().GetFilter(query);
         and.AddClause(new SearchFilterClause("Year", 2000, Gt));
         var model = kernel.Get<ISearchModelLoader>().SelectModels<Vehicle>(_c.Service.Search(query)).Single();
-        Assert.Equal(("c", Kind.Bike, 2010, 20L, 9m, (string)null), (model.Id, model.Kind, model.Year, model.Price, model.Rating, model.Note));
+        Assert.Equal(("c", Kind.Bike, 2010, 20L, 9m, (string)null, "2010"), (model.Id, model.Kind, model.Year, model.Price, model.Rating, model.Note, model.YearText));
+        kernel.Get<ISearchModelLoader>().LoadModel(model, Doc("IdentityField", "x", "Year", "1999"));
+        Assert.Equal((1999, "1999"), (model.Year, model.YearText));
         model = kernel.Get<ISearchModelLoader>().SelectModels<Vehicle>(Find("fast")).Single();
         Assert.Equal((4.5m, (int?)1995), (model.Rating, model.Year));
 
@@ -213,6 +221,23 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
     }
 
     [Fact]
+    public void CommaCulture_DoublesAndPointsStillReadByTheService()
+    {
+        var culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal("ad", Filtered(Or, "Rating_Double", 4.25, Gt, "Rating_Double", 1.75, Lt));
+            var search = (IExtendedSearchService)_c.Service;
+            var utrecht = new LatLng { Lat = 52.09, Lng = 5.12 };
+            var filter = new SearchFilter();
+            search.AddGeolocationClause(filter, utrecht, "Location_AddrLatLng", 100, LtEq);
+            Assert.Equal("cab", Ids(Find(filter: filter, orderBy: search.GetGeolocationSortTerm(utrecht, "Location_AddrLatLng"))));
+        }
+        finally { Thread.CurrentThread.CurrentCulture = culture; }
+    }
+
+    [Fact]
     public void Expressions_PrefixOrExactWordsAndGroups()
     {
         Assert.Equal("c", Ids(Find(group: Group(Or, "bik"))));
@@ -223,6 +248,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
         Assert.Equal("d", Ids(Find("boat", group: Group(And))));
         var lucene = new SearchOptions(SearchType.Lucene);
         Assert.Equal("c", Ids(Find(group: Group(And, "ike", "igh"), options: lucene)));
+        Assert.Equal("bc", Ids(Find(group: Group(And, Group(Or, "blue", "bike")), options: lucene, orderBy: "Year")));
         Assert.Equal("ac", Ids(Find(group: Group(Or, "por", "ity"), options: lucene, orderBy: "Year")));
     }
 

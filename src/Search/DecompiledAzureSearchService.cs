@@ -125,7 +125,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
                 }
 
                 // When the policy says the exception should not be rethrown, execution falls
-                // through to the return below with searchResults still null.
+                // through to the return below, which then gives an empty result set.
                 if (Telerik.Sitefinity.Abstractions.Exceptions.HandleException(ex, ExceptionPolicyName.IgnoreExceptions))
                 {
                     throw;
@@ -140,7 +140,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
             }
             // The facets passed here are the requested ones, so the result set can map the facet
             // buckets returned back to the caller's FacetField list.
-            return new DecompiledAzureSearchResultSet(searchResults.Value, searchOptions.Facets);
+            return new DecompiledAzureSearchResultSet(searchResults?.Value ?? SearchModelFactory.SearchResults(new SearchResult<SearchDocument>[0], 0, null, null, null), searchOptions.Facets);
         }
 
         private AzureSearchOptions BuildSearchParameters(ISearchQuery query, SearchOptions searchOptions)
@@ -481,14 +481,13 @@ namespace Zalrivel.Sitefinity.Utils.Search
 
             try
             {
-                // A failure to create the index is logged and not rethrown, so callers cannot tell
-                // whether the index exists.
                 searchIndexClient.CreateIndex(index);
             }
             catch (Exception ex)
             {
-                // Log the exception.
+                // Logged, then rethrown so that callers know the index was not created.
                 Log.Error("Cannot create the index '{0}'! Exception message: {1}", index.Name, ex.Message);
+                throw;
             }
         }
 
@@ -570,11 +569,14 @@ namespace Zalrivel.Sitefinity.Utils.Search
 
             List<ScoringProfile> profiles = DeserializeScoringSettings(scoringSettings);
 
-            // The index is rebuilt from its existing fields and suggesters plus the supplied
-            // profiles. Anything else on the existing index, including its default scoring profile
-            // and current profiles, is not carried over into the update.
-            var searchIndex = new SearchIndex(indexName, index.Fields);
+            // The index is rebuilt from its existing fields, suggesters, default scoring profile and
+            // the current profiles that the supplied ones do not replace, plus the supplied profiles.
+            var searchIndex = new SearchIndex(indexName, index.Fields) { DefaultScoringProfile = index.DefaultScoringProfile };
 
+            foreach (var profile in index.ScoringProfiles.Where(p => profiles?.Any(x => x.Name == p.Name) != true))
+            {
+                searchIndex.ScoringProfiles.Add(profile);
+            }
             profiles?.ForEach(profile => searchIndex.ScoringProfiles.Add(profile));
 
             foreach (var suggestor in index.Suggesters)
@@ -747,6 +749,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
             {
                 // documentsToDelete is formatted with its type name, not with the keys.
                 Log.Error("Cannot delete '{0}' from index {1}! Exception message: {2}", documentsToDelete, indexName, ex.Message);
+                throw;
             }
         }
 
@@ -800,6 +803,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
                 catch (Exception ex)
                 {
                     Log.Error("Cannot update the index '{0}'! Exception message: {1}", indexName, ex.Message);
+                    throw;
                 }
             }
         }
@@ -853,9 +857,10 @@ namespace Zalrivel.Sitefinity.Utils.Search
                 }
 
                 var tempQueryStringBuilder = BuildSearchExpression(innerSearchGroup, searchFields, enableExactMatch, searchOptions);
-                // Only one operator is added between the terms and the subgroups. Checking against
-                // string.Empty skips groups that turned out empty.
-                if (tempQueryStringBuilder != string.Empty && !addedOperator)
+                // Only one operator is added between the terms and the subgroups, and none when the
+                // group has no terms of its own. Checking against string.Empty skips groups that
+                // turned out empty.
+                if (tempQueryStringBuilder != string.Empty && !addedOperator && expressionBuilder.Length > 1)
                 {
                     addedOperator = true;
                     expressionBuilder.Append(groupOperator);
@@ -933,11 +938,11 @@ namespace Zalrivel.Sitefinity.Utils.Search
                 value = ((string)value).Replace("'", "''");
                 value = string.Format("'{0}'", value);
             }
-            // This is a separate if, not an else-if. Only decimals and bools are formatted without
-            // regard to culture here, while doubles pass through with the default formatting.
-            if (value is decimal)
+            // This is a separate if, not an else-if. Decimals, doubles and floats are formatted
+            // without regard to culture, and bools in lower case.
+            if (value is decimal || value is double || value is float)
             {
-                value = Convert.ToString((decimal)value, CultureInfo.InvariantCulture);
+                value = Convert.ToString(value, CultureInfo.InvariantCulture);
             }
             else if (value is bool)
             {

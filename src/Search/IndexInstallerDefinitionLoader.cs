@@ -22,15 +22,15 @@ namespace Zalrivel.Sitefinity.Utils.Search
         }
 
         /// <summary>
-        /// Creates one instance of every non-interface type that implements the definition
-        /// interface, in every loaded assembly. Each type needs a public parameterless constructor
-        /// and must not be abstract.
+        /// Creates one instance of every non-interface, non-abstract type that implements the
+        /// definition interface, in every loaded assembly. Each type needs a public parameterless
+        /// constructor.
         /// </summary>
         public IList<IIndexInstallerDefinition> GetAllDefinitions()
         {
             var definitionType = typeof(IIndexInstallerDefinition);
 
-            return this._typeReader.GetTypesFromAllAssemblies().Where(x => !x.IsInterface && definitionType.IsAssignableFrom(x))
+            return this._typeReader.GetTypesFromAllAssemblies().Where(x => !x.IsInterface && !x.IsAbstract && definitionType.IsAssignableFrom(x))
                 .ToList()
                 .Select(x => (IIndexInstallerDefinition)Activator.CreateInstance(x))
                 .ToList();

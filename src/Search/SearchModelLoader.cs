@@ -92,12 +92,13 @@ namespace Zalrivel.Sitefinity.Utils.Search
             }
             else if (fieldValue != null && propertyNullable && !valueNullable)
             {
-                property.SetValue(model, fieldValue);
+                // A value of another type, such as a number for a string property, is converted.
+                property.SetValue(model, prop.IsInstanceOfType(fieldValue) ? fieldValue : Convert.ChangeType(fieldValue, Nullable.GetUnderlyingType(prop) ?? prop));
                 return;
             }
             else if (fieldValue != null && fieldValue.GetType() != prop)
             {
-                var newValue = Convert.ChangeType(fieldValue, prop);
+                var newValue = Convert.ChangeType(fieldValue, Nullable.GetUnderlyingType(prop) ?? prop);
                 property.SetValue(model, newValue);
 
             }

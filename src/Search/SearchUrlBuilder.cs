@@ -36,7 +36,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
             }
 
             // Page Node
-            if (dataItem.GetType().IsAssignableFrom(typeof(PageNode)))
+            if (dataItem is PageNode)
             {
                 // A page node has no URL name of its own, so its URL comes from the page helper.
                 return _pageUrlHelper.GetUrlFromPageNode((PageNode)dataItem);

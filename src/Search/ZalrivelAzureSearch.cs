@@ -51,9 +51,8 @@ namespace Zalrivel.Sitefinity.Utils.Search
             }
 
             // The point is written longitude first, then latitude, as the OData geography literal
-            // requires. The numbers use the current culture's ToString, so a comma decimal
-            // separator would break the literal.
-            var searchClause = $"geo.distance({locationField},geography'POINT({referenceLocation.Lng} {referenceLocation.Lat})')";
+            // requires. The numbers are written in the invariant culture, with a decimal point.
+            var searchClause = FormattableString.Invariant($"geo.distance({locationField},geography'POINT({referenceLocation.Lng} {referenceLocation.Lat})')");
 
             filter.AddClause(new SearchFilterClause(searchClause, distanceInKm, filterOperator));
         }
@@ -72,7 +71,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
 
             // This must stay the same expression as the filter clause apart from the space after
             // the comma. It is passed to an order-by clause.
-            return $"geo.distance({locationField}, geography'POINT({referenceLocation.Lng} {referenceLocation.Lat})')";
+            return FormattableString.Invariant($"geo.distance({locationField}, geography'POINT({referenceLocation.Lng} {referenceLocation.Lat})')");
         }
 
         public IList<string> Autocomplete(string searchString, string indexName, int top = 5, IList<string> searchFields = null)

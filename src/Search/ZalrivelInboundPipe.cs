@@ -116,8 +116,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
     }
 
     /// <summary>
-    /// Unlike the other pipes, SetProperties here does not call the base implementation. Only the
-    /// additional fields are written for content items.
+    /// Adds the configured additional fields to indexed content items, then the base properties.
     /// </summary>
     public class ZalrivelContentInboundPipe : ContentInboundPipe
     {
@@ -144,6 +143,8 @@ namespace Zalrivel.Sitefinity.Utils.Search
             {
                 this._specialFieldLoader.MapField(additionalField.FieldName, wrapperObject, contentItem);
             }
+
+            base.SetProperties(wrapperObject, contentItem);
         }
     }
 }

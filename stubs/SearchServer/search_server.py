@@ -341,6 +341,8 @@ class QueryParser:
         while self.i < len(self.toks) and self.toks[self.i][0] != ")":
             kind = self.toks[self.i][0]
             if kind in ("AND", "OR"):
+                if self.full and groups == [[]]:  # the full syntax needs a clause before AND/OR
+                    raise bad("Failed to parse query string: nothing before '%s'." % kind)
                 pending = kind.lower()
                 self.i += 1
                 continue

@@ -54,8 +54,8 @@ namespace Zalrivel.Sitefinity.Utils.Search.SpecialFields
             var dynamicModel = dataItem as IDynamicFieldsContainer;
             if (dynamicModel == null)
             {
-                // An item without dynamic fields gives false here, not the empty array default.
-                return false;
+                // An item without dynamic fields gives the default.
+                return GetDefault();
             }
 
             try

@@ -53,8 +53,8 @@ namespace Zalrivel.Sitefinity.Utils.Search.SpecialFields
             var dynamicModel = dataItem as IDynamicFieldsContainer;
             if (dynamicModel == null)
             {
-                // An item without dynamic fields gives false here, not the empty default.
-                return false;
+                // An item without dynamic fields gives the default.
+                return GetDefault();
             }
 
             try

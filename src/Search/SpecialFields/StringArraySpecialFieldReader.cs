@@ -78,8 +78,8 @@ namespace Zalrivel.Sitefinity.Utils.Search.SpecialFields
                     values.Add(obj);
                 }
 
-                // A null element would throw on ToString here, outside any try.
-                return values.Select(x => x.ToString()).ToArray();
+                // Null elements are left out.
+                return values.Where(x => x != null).Select(x => x.ToString()).ToArray();
             }
 
             return new string[] { };
