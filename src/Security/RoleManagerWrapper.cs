@@ -49,14 +49,14 @@ namespace Zalrivel.Sitefinity.Utils.Security
             return _roleManager.GetRole(id);
         }
 
-        public bool IsUserInRole(Guid usernId, string roleName)
+        public bool IsUserInRole(Guid userId, string roleName)
         {
-            return _roleManager.IsUserInRole(usernId, roleName);
+            return _roleManager.IsUserInRole(userId, roleName);
         }
 
-        public bool IsUserInRole(Guid usernId, Guid roleId)
+        public bool IsUserInRole(Guid userId, Guid roleId)
         {
-            return _roleManager.IsUserInRole(usernId, roleId);
+            return _roleManager.IsUserInRole(userId, roleId);
         }
 
         public void RemoveUserFromRole(Guid userId, Role role)

@@ -20,8 +20,8 @@ namespace Zalrivel.Sitefinity.Utils.Security.Interfaces
         /// <summary>
         /// Membership can be checked by role name or by role id; both take the user's Guid.
         /// </summary>
-        bool IsUserInRole(Guid usernId, string roleName);
-        bool IsUserInRole(Guid usernId, Guid roleId);
+        bool IsUserInRole(Guid userId, string roleName);
+        bool IsUserInRole(Guid userId, Guid roleId);
         void RemoveUserFromRole(Guid userId, Role role);
         void RemoveUserFromRole(User user, Role role);
         void SaveChanges();
