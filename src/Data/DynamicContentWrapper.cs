@@ -89,12 +89,12 @@ namespace Zalrivel.Sitefinity.Utils.Data
 		/// </summary>
 		public void AddChildItem(IDynamicContentWrapper content)
 		{
-			(DynamicContentItem as Telerik.Sitefinity.DynamicModules.Model.DynamicContent).AddChildItem(content.DynamicContentItem);
+			DynamicContentItem.AddChildItem(content.DynamicContentItem);
 		}
 
 		public IQueryable<DynamicContent> GetChildItems(Type dynamicContentType)
 		{
-			return (DynamicContentItem as Telerik.Sitefinity.DynamicModules.Model.DynamicContent).GetChildItems(dynamicContentType);
+			return DynamicContentItem.GetChildItems(dynamicContentType);
 		}
 
 		public IQueryable<DynamicContent> GetRelatedItems(string field)

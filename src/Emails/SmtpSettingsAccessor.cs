@@ -30,17 +30,17 @@ namespace Zalrivel.Sitefinity.Utils.Emails
                 };
 
                 var senderProfile = SystemManager.GetNotificationService().GetSenderProfiles(new QueryParameters()).FirstOrDefault(x => x.IsDefault);
-                if (!(senderProfile is ISenderProfile profile))
+                if (senderProfile == null)
                 {
                     return _settings = settings;
                 }
 
-                settings.DefaultSenderEmailAddress = profile.CustomProperties["defaultSenderEmailAddress"];
-                settings.EnableSSL = Convert.ToBoolean(profile.CustomProperties["useSSL"]);
-                settings.Host = profile.CustomProperties["host"];
-                settings.Password = profile.CustomProperties["password"];
-                settings.Port = Convert.ToInt32(profile.CustomProperties["port"]);
-                settings.UserName = profile.CustomProperties["username"];
+                settings.DefaultSenderEmailAddress = senderProfile.CustomProperties["defaultSenderEmailAddress"];
+                settings.EnableSSL = Convert.ToBoolean(senderProfile.CustomProperties["useSSL"]);
+                settings.Host = senderProfile.CustomProperties["host"];
+                settings.Password = senderProfile.CustomProperties["password"];
+                settings.Port = Convert.ToInt32(senderProfile.CustomProperties["port"]);
+                settings.UserName = senderProfile.CustomProperties["username"];
 
                 return _settings = settings;
             }

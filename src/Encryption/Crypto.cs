@@ -33,11 +33,11 @@ namespace Zalrivel.Sitefinity.Utils.Encryption
 
             // Create a new instance of the RijndaelManaged class
             // This generates a new key and initialization vector (IV).
-            RijndaelManaged rijndaelManaged = null;
+            RijndaelManaged encryptor = null;
             try
             {
                 var key = new Rfc2898DeriveBytes(sharedSecret, _salt);
-                var encryptor = (rijndaelManaged = new RijndaelManaged { Padding = PaddingMode.PKCS7 });
+                encryptor = new RijndaelManaged { Padding = PaddingMode.PKCS7 };
                 encryptor.Key = key.GetBytes(encryptor.KeySize / 8);
 
                 // Create the streams used for encryption.
@@ -57,7 +57,7 @@ namespace Zalrivel.Sitefinity.Utils.Encryption
             finally
             {
                 // Clear the RijndaelManaged object.
-                rijndaelManaged?.Clear();
+                encryptor?.Clear();
             }
         }
 
@@ -70,11 +70,11 @@ namespace Zalrivel.Sitefinity.Utils.Encryption
             inputStream.Seek(0, SeekOrigin.Begin);
             if (string.IsNullOrEmpty(sharedSecret)) throw new System.ArgumentNullException(nameof(sharedSecret));
 
-            RijndaelManaged rijndaelManaged = null;
+            RijndaelManaged decryptor = null;
             try
             {
                 var key = new Rfc2898DeriveBytes(sharedSecret, _salt);
-                var decryptor = (rijndaelManaged = new RijndaelManaged { Padding = PaddingMode.PKCS7 });
+                decryptor = new RijndaelManaged { Padding = PaddingMode.PKCS7 };
 
                 decryptor.Key = key.GetBytes(decryptor.KeySize / 8);
                 decryptor.IV = ReadByteArray(inputStream);
@@ -94,7 +94,7 @@ namespace Zalrivel.Sitefinity.Utils.Encryption
             finally
             {
                 // Clear the RijndaelManaged object.
-                rijndaelManaged?.Clear();
+                decryptor?.Clear();
             }
         }
 
@@ -120,11 +120,11 @@ namespace Zalrivel.Sitefinity.Utils.Encryption
             // Create a new instance of the RijndaelManaged class
             // This generates a new key and initialization vector (IV).
             string outStr = null;
-            RijndaelManaged rijndaelManaged = null;
+            RijndaelManaged encryptor = null;
             try
             {
                 var key = new Rfc2898DeriveBytes(sharedSecret, _salt);
-                var encryptor = (rijndaelManaged = new RijndaelManaged());
+                encryptor = new RijndaelManaged();
                 encryptor.Key = key.GetBytes(encryptor.KeySize / 8);
 
                 // Create the streams used for encryption.
@@ -146,7 +146,7 @@ namespace Zalrivel.Sitefinity.Utils.Encryption
             finally
             {
                 // Clear the RijndaelManaged object.
-                rijndaelManaged?.Clear();
+                encryptor?.Clear();
             }
 
             // Return the encrypted bytes from the memory stream.
@@ -177,15 +177,15 @@ namespace Zalrivel.Sitefinity.Utils.Encryption
 
             // Create a new instance of the RijndaelManaged class
             // This generates a new key and initialization vector (IV).
-            RijndaelManaged rijndaelManaged = null;
+            RijndaelManaged decryptor = null;
             string strReturn = null;
             try
             {
                 var key = new Rfc2898DeriveBytes(sharedSecret, _salt);
                 using (var ms = new MemoryStream(System.Convert.FromBase64String(cipherText)))
                 {
-                    var decryptor = (rijndaelManaged = new RijndaelManaged());
-                    decryptor.Key = key.GetBytes(rijndaelManaged.KeySize / 8);
+                    decryptor = new RijndaelManaged();
+                    decryptor.Key = key.GetBytes(decryptor.KeySize / 8);
                     decryptor.IV = ReadByteArray(ms);
 
                     // Create the streams used for decryption.
@@ -203,7 +203,7 @@ namespace Zalrivel.Sitefinity.Utils.Encryption
             finally
             {
                 // Clear the RijndaelManaged object.
-                rijndaelManaged?.Clear();
+                decryptor?.Clear();
             }
 
             return strReturn;

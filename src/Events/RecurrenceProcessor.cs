@@ -75,7 +75,7 @@ namespace Zalrivel.Sitefinity.Utils.Events
                             LastModifiedBy = evt.LastModifiedBy,
                             IsRecurrent = evt.IsRecurrent
                         };
-                        childEvent.Content = ((Telerik.Sitefinity.Model.Lstring)evt.Content.PersistedValue);
+                        childEvent.Content = evt.Content.PersistedValue;
                         childEvents.Add(childEvent);
                     }
                 }

@@ -54,9 +54,8 @@ namespace Zalrivel.Sitefinity.Utils.SMS
             };
 
             string sourcePhone = _plivoSettings.SourcePhone;
-            string text = content;
 
-            api.Message.Create(destinationPhone, text, sourcePhone);
+            api.Message.Create(destinationPhone, content, sourcePhone);
         }
 
         private PlivoSettings GetSettings()
