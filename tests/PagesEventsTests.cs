@@ -128,7 +128,7 @@ public class PagesEventsTests
 		var k = Host.Start();
 		var scheduling = k.Get<ISchedulingManagerWrapper>();
 		var at = new DateTime(2001, 2, 3);
-		scheduling.AddTask(new ScheduledTask { Key = "issue7", ExecuteTime = at });
+		scheduling.AddTask(new ScheduledTask { Key = "nightly", ExecuteTime = at });
 		scheduling.SaveChanges();
 		scheduling.RescheduleNextRun();
 		Assert.Equal(at, SchedulingManager.NextRun);
@@ -144,7 +144,7 @@ public class PagesEventsTests
 		news.SaveChanges();
 		Assert.Equal(story.Id, k.Get<INewsManagerWrapper>().GetTemp(story).OriginalContentId);
 
-		var error = new InvalidOperationException("issue7 " + Guid.NewGuid());
+		var error = new InvalidOperationException("logged " + Guid.NewGuid());
 		k.Get<ILogger>().LogException(error);
 		Assert.Contains(Log.Read("ErrorLog"), x => x.Contains(error.Message));
 	}
@@ -154,9 +154,9 @@ public class PagesEventsTests
 	{
 		var k = Host.Start();
 		var users = UserManager.GetManager();
-		var ann = users.CreateUser("ann@issue7.test").Id;
-		var bob = users.CreateUser("bob@issue7.test").Id;
-		var cy = users.CreateUser("cy@issue7.test").Id;
+		var ann = users.CreateUser("ann@workflow.test").Id;
+		var bob = users.CreateUser("bob@workflow.test").Id;
+		var cy = users.CreateUser("cy@workflow.test").Id;
 		users.SaveChanges();
 		var finder = k.Get<IWorkflowEditorFinder>();
 		var item = Guid.NewGuid();
