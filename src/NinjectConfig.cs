@@ -39,7 +39,7 @@ namespace Zalrivel.Sitefinity.Utils
             {
                 return new List<Type>
                 {
-                    typeof(DecompiledAzureSearchService),
+                    typeof(AzureSearchService),
                     typeof(ZalrivelAzureSearch), typeof(QueryBuilderFactoryInstanceProvider), typeof(SMS.TextSenderInstanceProvider)
                 };
             }

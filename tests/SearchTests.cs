@@ -66,7 +66,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
 
     IResultSet Find(string text = "*", ISearchFilter filter = null, ISearchGroup group = null, SearchOptions options = null,
         bool exact = false, params string[] orderBy) =>
-        ((DecompiledAzureSearchService)_c.Service).Search(new SearchQuery { IndexName = _c.Index, Text = text, Filter = filter,
+        ((AzureSearchService)_c.Service).Search(new SearchQuery { IndexName = _c.Index, Text = text, Filter = filter,
             SearchGroup = group, EnableExactMatch = exact, OrderBy = orderBy, Take = 10 }, options ?? new SearchOptions(SearchType.Standard));
 
     string Filtered(QueryOperator op, params object[] clauses) => Ids(Find(filter: Filter(op, clauses), orderBy: "Year"));

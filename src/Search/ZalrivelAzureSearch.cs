@@ -18,7 +18,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
     /// The client is built from the search service configuration once per instance. The
     /// autocomplete call reads its service name, DNS suffix and key.
     /// </summary>
-    public class ZalrivelAzureSearch : DecompiledAzureSearchService, IExtendedSearchService
+    public class ZalrivelAzureSearch : AzureSearchService, IExtendedSearchService
     {
         private readonly NameValueCollection _azureSearchClient;
 

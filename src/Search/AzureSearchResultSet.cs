@@ -11,7 +11,7 @@ using Telerik.Sitefinity.Services.Search.Publishing;
 using Document = Azure.Search.Documents.Models.SearchDocument;
 namespace Zalrivel.Sitefinity.Utils.Search
 {
-public class DecompiledAzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumerable
+public class AzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumerable
 {
     private const string OldPreTag = "<em>";
 
@@ -70,7 +70,7 @@ public class DecompiledAzureSearchResultSet : IResultSet, IEnumerable<IDocument>
         }
     }
 
-    public DecompiledAzureSearchResultSet(SearchResults<Document> response, IEnumerable<FacetField> facets)
+    public AzureSearchResultSet(SearchResults<Document> response, IEnumerable<FacetField> facets)
     {
         documentSearchResult = response;
         requestedFacets = facets;

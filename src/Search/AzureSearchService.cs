@@ -29,7 +29,7 @@ using AzureSearchOptions = Azure.Search.Documents.SearchOptions;
 
 namespace Zalrivel.Sitefinity.Utils.Search
 {
-    public class DecompiledAzureSearchService : ISearchService, ISearchServiceConnectivity, IHasScoringSettings
+    public class AzureSearchService : ISearchService, ISearchServiceConnectivity, IHasScoringSettings
     {
         public const string AzureServiceAdminKey = "azureServiceAdminKey";
 
@@ -53,14 +53,14 @@ namespace Zalrivel.Sitefinity.Utils.Search
 
         private readonly char[] charsToEscapeSimpleQuerySyntax = new char[] { '+', '|', '"', '(', ')', '\\' };
 
-        public DecompiledAzureSearchService()
+        public AzureSearchService()
         {
             azureScoringProfileParser = new AzureScoringProfileParser();
             searchIndexClient = GetSearchIndexClient();
         }
 
      
-        internal DecompiledAzureSearchService(string serviceName, string serviceKey)
+        internal AzureSearchService(string serviceName, string serviceKey)
         {
             azureScoringProfileParser = new AzureScoringProfileParser();
             searchIndexClient = GetSearchIndexClient(serviceName, serviceKey);
@@ -140,7 +140,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
             }
             // The facets passed here are the requested ones, so the result set can map the facet
             // buckets returned back to the caller's FacetField list.
-            return new DecompiledAzureSearchResultSet(searchResults?.Value ?? SearchModelFactory.SearchResults(new SearchResult<SearchDocument>[0], 0, null, null, null), searchOptions.Facets);
+            return new AzureSearchResultSet(searchResults?.Value ?? SearchModelFactory.SearchResults(new SearchResult<SearchDocument>[0], 0, null, null, null), searchOptions.Facets);
         }
 
         private AzureSearchOptions BuildSearchParameters(ISearchQuery query, SearchOptions searchOptions)
