@@ -51,12 +51,12 @@ namespace Zalrivel.Sitefinity.Utils.Search
 
         private void LoadProperty<T>(T model, IDocument document, PropertyInfo property, SearchFieldAttribute attribute) where T : class
         {
-            var prop = property.PropertyType;
+            var propertyType = property.PropertyType;
             var fieldName = attribute.FieldName;
             var fieldValue = document.GetValue(fieldName);
 
             // Reference types and Nullable<T> count as nullable. Plain value types do not.
-            var propertyNullable = (prop.IsValueType) ? Nullable.GetUnderlyingType(prop) != null : true;
+            var propertyNullable = (propertyType.IsValueType) ? Nullable.GetUnderlyingType(propertyType) != null : true;
             var valueType = fieldValue != null ? fieldValue.GetType() : null;
             var valueNullable = valueType != null && ((valueType.IsValueType) ? Nullable.GetUnderlyingType(valueType) != null : true);
 
@@ -70,12 +70,12 @@ namespace Zalrivel.Sitefinity.Utils.Search
 
             // Enums are parsed case-insensitively from the value's text. A value that does not
             // match leaves the property untouched.
-            if (fieldValue != null && prop.IsEnum)
+            if (fieldValue != null && propertyType.IsEnum)
             {
                 var asString = fieldValue.ToString();
                 try
                 {
-                    property.SetValue(model, Enum.Parse(prop, asString, true));
+                    property.SetValue(model, Enum.Parse(propertyType, asString, true));
                 }
                 catch
                 {
@@ -85,7 +85,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
             else if (fieldValue != null && !propertyNullable && valueNullable)
             {
                 // Special case to load nullable field into a not nullable property
-                var type = Nullable.GetUnderlyingType(prop) ?? prop;
+                var type = Nullable.GetUnderlyingType(propertyType) ?? propertyType;
                 var v = Convert.ChangeType(fieldValue, type);
                 property.SetValue(model, v);
                 return;
@@ -93,16 +93,16 @@ namespace Zalrivel.Sitefinity.Utils.Search
             else if (fieldValue != null && propertyNullable && !valueNullable)
             {
                 // A value of another type, such as a number for a string property, is converted.
-                property.SetValue(model, prop.IsInstanceOfType(fieldValue) ? fieldValue : Convert.ChangeType(fieldValue, Nullable.GetUnderlyingType(prop) ?? prop));
+                property.SetValue(model, propertyType.IsInstanceOfType(fieldValue) ? fieldValue : Convert.ChangeType(fieldValue, Nullable.GetUnderlyingType(propertyType) ?? propertyType));
                 return;
             }
-            else if (fieldValue != null && fieldValue.GetType() != prop)
+            else if (fieldValue != null && fieldValue.GetType() != propertyType)
             {
-                var newValue = Convert.ChangeType(fieldValue, Nullable.GetUnderlyingType(prop) ?? prop);
+                var newValue = Convert.ChangeType(fieldValue, Nullable.GetUnderlyingType(propertyType) ?? propertyType);
                 property.SetValue(model, newValue);
 
             }
-            else if (fieldValue != null && fieldValue.GetType() == prop)
+            else if (fieldValue != null && fieldValue.GetType() == propertyType)
             {
                 property.SetValue(model, fieldValue);
             }

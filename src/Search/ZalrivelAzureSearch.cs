@@ -20,11 +20,11 @@ namespace Zalrivel.Sitefinity.Utils.Search
     /// </summary>
     public class ZalrivelAzureSearch : AzureSearchService, IExtendedSearchService
     {
-        private readonly NameValueCollection _azureSearchClient;
+        private readonly NameValueCollection _searchServiceParameters;
 
         public ZalrivelAzureSearch()
         {
-            this._azureSearchClient = this.GetClient();
+            this._searchServiceParameters = this.GetSearchServiceParameters();
         }
 
         public void AddGeolocationClause(SearchFilter filter, LatLng referenceLocation, string locationField, double distanceInKm, FilterOperator filterOperator)
@@ -89,9 +89,9 @@ namespace Zalrivel.Sitefinity.Utils.Search
             var suggesterName = indexName + "-suggester";
             // The admin key from configuration is sent as the api-key header, so this call runs
             // with admin rights.
-            var apiKey = this._azureSearchClient[AzureServiceAdminKey];
-            var serviceName = this._azureSearchClient[AzureSearchServiceName];
-            var suffix = string.IsNullOrEmpty(this._azureSearchClient[SearchDnsSuffix]) ? "search.windows.net" : this._azureSearchClient[SearchDnsSuffix];
+            var apiKey = this._searchServiceParameters[AzureServiceAdminKey];
+            var serviceName = this._searchServiceParameters[AzureSearchServiceName];
+            var suffix = string.IsNullOrEmpty(this._searchServiceParameters[SearchDnsSuffix]) ? "search.windows.net" : this._searchServiceParameters[SearchDnsSuffix];
             var endpoint = "https://" + serviceName + "." + suffix + "/indexes/" + indexName + "/docs/autocomplete";
             // The default fields have to be part of the suggester's source fields. Otherwise the
             // request fails.
@@ -165,7 +165,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
             base.CreateIndex(name, toEdit);
         }
 
-        private NameValueCollection GetClient()
+        private NameValueCollection GetSearchServiceParameters()
         {
             return Config.Get<SearchConfig>().SearchServices[ServiceName].Parameters;
         }
