@@ -8,7 +8,6 @@ using Telerik.Sitefinity.Search.Facets;
 using Telerik.Sitefinity.Services.Search.Data;
 using Telerik.Sitefinity.Services.Search.Model;
 using Telerik.Sitefinity.Services.Search.Publishing;
-using Document = Azure.Search.Documents.Models.SearchDocument;
 namespace Zalrivel.Sitefinity.Utils.Search
 {
 public class AzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumerable
@@ -21,7 +20,7 @@ public class AzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumera
 
     private const string NewPostTag = "</strong>";
 
-    private readonly SearchResults<Document> documentSearchResult;
+    private readonly SearchResults<SearchDocument> documentSearchResult;
 
     private readonly IEnumerable<FacetField> requestedFacets;
 
@@ -70,7 +69,7 @@ public class AzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumera
         }
     }
 
-    public AzureSearchResultSet(SearchResults<Document> response, IEnumerable<FacetField> facets)
+    public AzureSearchResultSet(SearchResults<SearchDocument> response, IEnumerable<FacetField> facets)
     {
         documentSearchResult = response;
         requestedFacets = facets;
@@ -78,7 +77,7 @@ public class AzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumera
 
     public IEnumerator<IDocument> GetEnumerator()
     {
-        return documentSearchResult.GetResults().Select((SearchResult<Document> p) => GetDocumentWithAdditionalFields(p)).Cast<IDocument>().GetEnumerator();
+        return documentSearchResult.GetResults().Select(GetDocumentWithAdditionalFields).GetEnumerator();
     }
 
     IEnumerator IEnumerable.GetEnumerator()
@@ -86,27 +85,23 @@ public class AzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumera
         return GetEnumerator();
     }
 
-    private IDocument GetDocumentWithAdditionalFields(SearchResult<Document> searchResult)
+    private IDocument GetDocumentWithAdditionalFields(SearchResult<SearchDocument> searchResult)
     {
         List<IField> list = new List<IField>();
-        // The Azure SearchDocument type is an IDictionary<string, object>, and the cast gives access
-        // to its keys and values.
-        foreach (string key in ((IDictionary<string, object>)searchResult.Document).Keys)
+        foreach (string key in searchResult.Document.Keys)
         {
-            Field value = new Field
+            list.Add(new Field
             {
                 Name = key,
-                Value = ((IDictionary<string, object>)searchResult.Document)[key]
-            };
-            list.Add(value);
+                Value = searchResult.Document[key]
+            });
         }
         list.Add(new Field
         {
             Name = "Score",
             Value = searchResult.Score
         });
-        List<string> suggestions = null;
-        string highlights = GetHighlights(searchResult, out suggestions);
+        string highlights = GetHighlights(searchResult, out List<string> suggestions);
         list.Add(new Field
         {
             Name = "HighLighterResult",
@@ -120,7 +115,7 @@ public class AzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumera
         return new Telerik.Sitefinity.Services.Search.Model.Document(list, "IdentityField");
     }
 
-    private string GetHighlights(SearchResult<Document> searchResult, out List<string> suggestions)
+    private string GetHighlights(SearchResult<SearchDocument> searchResult, out List<string> suggestions)
     {
         // Always set to a list, even with no highlights, so the SuggestionsField value is never
         // null.
@@ -134,22 +129,20 @@ public class AzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumera
                 // starts with ", ".
                 if (!string.IsNullOrEmpty(text))
                 {
-                    text += ", ";
+                    text += SearchResultsSeparator;
                 }
-                IList<string> source = searchResult.Highlights[key];
-                List<string> source2 = new List<string>();
-                foreach (string item in source)
+                IList<string> snippets = searchResult.Highlights[key];
+                List<string> highlightedSnippets = new List<string>();
+                foreach (string snippet in snippets)
                 {
                     // Suggestions are plain text. The highlight tags are removed and every
                     // whitespace run becomes one space, so "<em>red</em>\n  car" gives "red car".
-                    string item2 = Regex.Replace(item.Replace("<em>", string.Empty).Replace("</em>", string.Empty), "\\s+", " ", RegexOptions.Multiline);
-                    suggestions.Add(item2);
-                    string highlightedContent = GetHighlightedContent(item);
-                    source2.Add(highlightedContent);
+                    suggestions.Add(Regex.Replace(snippet.Replace(OldPreTag, string.Empty).Replace(OldPostTag, string.Empty), "\\s+", " ", RegexOptions.Multiline));
+                    highlightedSnippets.Add(GetHighlightedContent(snippet));
                 }
                 // Snippets of one field are joined with ", ". Fields are joined with the same
                 // separator above, so the result reads as one flat list.
-                text += source2.Aggregate((string i, string j) => i + ", " + j);
+                text += highlightedSnippets.Aggregate((i, j) => i + SearchResultsSeparator + j);
             }
         }
         return text;
@@ -159,8 +152,8 @@ public class AzureSearchResultSet : IResultSet, IEnumerable<IDocument>, IEnumera
     {
         // Swaps the search service's <em> marks for a styled strong tag. Only the displayed text
         // changes, and the suggestions are not affected.
-        content = content.Replace("<em>", "<strong class=\"sfHighlight\">");
-        content = content.Replace("</em>", "</strong>");
+        content = content.Replace(OldPreTag, NewPreTag);
+        content = content.Replace(OldPostTag, NewPostTag);
         return content;
     }
 }

@@ -106,7 +106,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
                 // Every other request failure goes straight to the exception policy below.
                 if (ex.ErrorCode == "InvalidRequestParameter" || ex.ErrorCode == "MissingRequiredParameter")
                 {
-                    // Braces are stripped from the message, presumably so that the text survives a
+                    // Braces are stripped from the message so that the text survives a
                     // format-string style logger.
                     Log.Error("Azure search failed with the following message :" + ex.Message.Replace("{", string.Empty).Replace("}", string.Empty));
 
@@ -153,7 +153,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
 
             AzureSearchOptions searchParameters = GetSearchParameters(filter, query, take, searchOptions);
             AppendSearchFieldNames(query, searchParameters);
-            AppendHighFields(query, searchParameters);
+            AppendHighlightFields(query, searchParameters);
             AppendOrderBy(query, searchParameters);
             AppendFacets(searchOptions, searchParameters);
 
@@ -230,7 +230,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
             }
         }
 
-        private void AppendHighFields(ISearchQuery query, AzureSearchOptions searchParameters)
+        private void AppendHighlightFields(ISearchQuery query, AzureSearchOptions searchParameters)
         {
             if (query.HighlightedFields == null || !query.HighlightedFields.Any())
             {
@@ -297,7 +297,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
                 {
                     // The name is compared exactly and case-sensitively against the unprefixed
                     // name, unlike DeleteIndex, which uses the prefixed name.
-                    return searchIndexClient.GetIndexNames().Any((string name) => indexName == name);
+                    return searchIndexClient.GetIndexNames().Any(name => indexName == name);
                 }
             }
             catch (Exception ex)
@@ -326,9 +326,9 @@ namespace Zalrivel.Sitefinity.Utils.Search
 
                         searchIndexClient.DeleteAlias(prefixedName);
 
-                        foreach (string alias in aliasIndexes)
+                        foreach (string aliasedIndexName in aliasIndexes)
                         {
-                            searchIndexClient.DeleteIndex(alias);
+                            searchIndexClient.DeleteIndex(aliasedIndexName);
                         }
                     }
                     else
@@ -461,7 +461,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
             // Title is weighted even when no Title field is defined.
             var scoringParams = new Dictionary<string, double> { { "Title", 4.0 } };
 
-            if (searchFields.Any((SearchField x) => x.Name == "Keywords"))
+            if (searchFields.Any(x => x.Name == "Keywords"))
             {
                 scoringParams.Add("Keywords", 3.0);
             }
@@ -537,9 +537,9 @@ namespace Zalrivel.Sitefinity.Utils.Search
                         // TypeNameHandling.All writes $type metadata. DeserializeScoringSettings
                         // must use the same setting to rebuild the concrete scoring function
                         // types.
-                        var importSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
+                        var exportSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
 
-                        scoringSettings.Add(scoringProfile.Name, JsonConvert.SerializeObject(scoringProfile, importSettings));
+                        scoringSettings.Add(scoringProfile.Name, JsonConvert.SerializeObject(scoringProfile, exportSettings));
                     }
                 }
             }
@@ -637,10 +637,10 @@ namespace Zalrivel.Sitefinity.Utils.Search
             string azureSearchServiceName = !string.IsNullOrWhiteSpace(serviceName) ? serviceName : parameters[AzureSearchServiceName];
             string azureSearchServiceAdminKey = !string.IsNullOrWhiteSpace(serviceKey) ? serviceKey : parameters[AzureServiceAdminKey];
 
-            return new SearchIndexClient(GetEndopointUrl(parameters, azureSearchServiceName), new AzureKeyCredential(azureSearchServiceAdminKey));
+            return new SearchIndexClient(GetEndpointUrl(parameters, azureSearchServiceName), new AzureKeyCredential(azureSearchServiceAdminKey));
         }
 
-        private Uri GetEndopointUrl(NameValueCollection parameters, string azureSearchServiceName)
+        private Uri GetEndpointUrl(NameValueCollection parameters, string azureSearchServiceName)
         {
             string dnsSuffix = string.IsNullOrEmpty(parameters[SearchDnsSuffix]) ? DefaultDNSSuffix : parameters[SearchDnsSuffix];
 
@@ -655,7 +655,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
             string azureSearchServiceName = parameters[AzureSearchServiceName];
             string azureSearchServiceAdminKey = parameters[AzureServiceAdminKey];
 
-            return new SearchClient(GetEndopointUrl(parameters, azureSearchServiceName), 
+            return new SearchClient(GetEndpointUrl(parameters, azureSearchServiceName), 
                 indexName: indexName, 
                 credential: new AzureKeyCredential(azureSearchServiceAdminKey));
         }
@@ -673,9 +673,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
                 {
                     var importSettings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All };
 
-                    var obj = JsonConvert.DeserializeObject<ScoringProfile>(scoringSettingsValue, importSettings);
-
-                    profiles.Add(obj);
+                    profiles.Add(JsonConvert.DeserializeObject<ScoringProfile>(scoringSettingsValue, importSettings));
                 }
             }
 
@@ -709,7 +707,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
             {
                 if (charsToEscape.Contains(ch))
                 {
-                    sb.Append(string.Format("\\{0}", (object)ch));
+                    sb.Append(string.Format("\\{0}", ch));
                 }
                 else
                 {
@@ -737,13 +735,13 @@ namespace Zalrivel.Sitefinity.Utils.Search
                 return;
             }
 
-            SearchClient index = GetSearchClient(indexName);
+            SearchClient searchClient = GetSearchClient(indexName);
 
             IndexDocumentsBatch<SearchDocument> batch = IndexDocumentsBatch.Delete(documentsToDelete);
 
             try
             {
-                index.IndexDocuments<SearchDocument>(batch);
+                searchClient.IndexDocuments<SearchDocument>(batch);
             }
             catch (Exception ex)
             {
@@ -765,7 +763,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
                 throw new ArgumentNullException("documents");
             }
 
-            SearchClient index = GetSearchClient(indexName);
+            SearchClient searchClient = GetSearchClient(indexName);
 
             // Documents are sent in batches of at most 500. A failing batch is logged and the loop
             // moves on to the next batch.
@@ -798,7 +796,7 @@ namespace Zalrivel.Sitefinity.Utils.Search
 
                 try
                 {
-                    index.IndexDocuments(batch);
+                    searchClient.IndexDocuments(batch);
                 }
                 catch (Exception ex)
                 {
@@ -856,17 +854,17 @@ namespace Zalrivel.Sitefinity.Utils.Search
                     innerExpression.Append(groupOperator);
                 }
 
-                var tempQueryStringBuilder = BuildSearchExpression(innerSearchGroup, searchFields, enableExactMatch, searchOptions);
+                var innerGroupExpression = BuildSearchExpression(innerSearchGroup, searchFields, enableExactMatch, searchOptions);
                 // Only one operator is added between the terms and the subgroups, and none when the
                 // group has no terms of its own. Checking against string.Empty skips groups that
                 // turned out empty.
-                if (tempQueryStringBuilder != string.Empty && !addedOperator && expressionBuilder.Length > 1)
+                if (innerGroupExpression != string.Empty && !addedOperator && expressionBuilder.Length > 1)
                 {
                     addedOperator = true;
                     expressionBuilder.Append(groupOperator);
                 }
 
-                innerExpression.Append(tempQueryStringBuilder);
+                innerExpression.Append(innerGroupExpression);
             }
 
             expressionBuilder.Append(innerExpression.ToString());

@@ -26,7 +26,7 @@ namespace Zalrivel.Sitefinity.Utils.Search.SpecialFields
         {
             var image = GetImage(field, wrapperObject, dataItem);
 
-            return image == null ? "" : ((MediaContent)image).MediaUrl;
+            return image == null ? "" : image.MediaUrl;
         }
     }
 }
