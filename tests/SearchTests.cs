@@ -22,7 +22,7 @@ namespace Zalrivel.Sitefinity.Utils.Tests;
 /// <summary>The kernel's ISearchService against the Azure Search stand-in.</summary>
 public class SearchTests : IClassFixture<SearchTests.Catalog>
 {
-    public static readonly Guid G1 = Guid.NewGuid();
+    public static readonly Guid TagId = Guid.NewGuid();
 
     /// <summary>Four vehicles; field types partly from special-field suffixes.</summary>
     public class Catalog : IDisposable
@@ -42,7 +42,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
             Service.UpdateIndex(Index, new[]
             {
                 Vehicle("a", "Red car", "Fast red sports car", 1995, 300, 4.5, true, 52.37, 4.89,
-                    new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc), new[] { G1.ToString(), "x" }),
+                    new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc), new[] { TagId.ToString(), "x" }),
                 Vehicle("b", "Blue car", "Slow blue family car", 2005, 150, 3.25, false, 51.92, 4.48,
                     new DateTime(2021, 6, 1, 0, 0, 0, DateTimeKind.Utc), new[] { "y" }),
                 Vehicle("c", "Red bike", "Light red city bike", 2010, 20, null, true, 52.09, 5.12),
@@ -84,7 +84,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
         Groups = termsAndGroups.OfType<ISearchGroup>().ToList() };
 
     [Fact]
-    public void J5_NewUser_SearchFilterOrderPageHighlight()
+    public void Search_FiltersOrdersPagesAndHighlights()
     {
         var service = _c.Service;
         var red = service.Search(new SearchQuery { IndexName = _c.Index, Text = "red", Take = 10, HighlightedFields = new[] { "Title" }, OrderBy = new[] { "Year desc" } });
@@ -106,7 +106,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
     }
 
     [Fact]
-    public void J5_RemoveDocumentsScoringRenameAndDelete()
+    public void RemoveDocumentsScoringRenameAndDelete()
     {
         var service = _c.Service;
         var index = NewName();
@@ -128,7 +128,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
     }
 
     [Fact]
-    public void J5_TestConnectivity_TrueWithTheKey_FalseWithAWrongOne()
+    public void TestConnectivity_TrueWithTheKey_FalseWithAWrongOne()
     {
         Assert.True(((ISearchServiceConnectivity)Host.Start().Get<ISearchService>()).TestConnectivity());
         // The host's configuration with a wrong key, in an application domain of its own.
@@ -152,7 +152,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
         AppDomain.CurrentDomain.SetData("connected", ((ISearchServiceConnectivity)Host.Start().Get<ISearchService>()).TestConnectivity());
 
     [Fact]
-    public void J6_WithinDistanceOrderedByDistance_AndAutocomplete()
+    public void WithinDistanceOrderedByDistance_AndAutocomplete()
     {
         var search = (IExtendedSearchService)_c.Service;
         var utrecht = new LatLng { Lat = 52.09, Lng = 5.12 };
@@ -178,7 +178,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
     }
 
     [Fact]
-    public void J7_QueryBuilderFilterHelperModelsAndDocumentValues()
+    public void QueryBuilderFilterHelperModelsAndDocumentValues()
     {
         var kernel = Host.Start();
         var query = kernel.Get<IQueryBuilderFactory>().CreateQueryBuilder().BuildQuery("red boat", new[] { "Title" });
@@ -195,7 +195,7 @@ public class SearchTests : IClassFixture<SearchTests.Catalog>
         Assert.Equal((4.5m, (int?)1995), (model.Rating, model.Year));
 
         var a = Find("fast").Single();
-        Assert.Equal(new[] { G1 }, a.GetGuidsFromStringArray("Tags_SArr"));
+        Assert.Equal(new[] { TagId }, a.GetGuidsFromStringArray("Tags_SArr"));
         var c = Find("bike").Single();
         Assert.Empty(c.GetGuidsFromStringArray("Tags_SArr"));
         Assert.Equal(new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc), a.GetDateTime("Published_DT"));
