@@ -13,6 +13,13 @@ dotnet build tests/Zalrivel.Sitefinity.Utils.Tests.csproj -nologo -v q
 
 start_servers
 
-mkdir -p tests/results
+mkdir -p tests/results && rm -f tests/results/results.xml
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-mono "$runner" tests/bin/Debug/Zalrivel.Sitefinity.Utils.Tests.dll -noshadow -xml tests/results/results.xml "$@"
+# Mono 6.8 now and then hangs while it unloads the test domain after the last test (its timer
+# thread is aborted in the middle of a sort); such a run is stopped and run once more.
+for attempt in 1 2; do
+    status=0
+    timeout 300 mono "$runner" tests/bin/Debug/Zalrivel.Sitefinity.Utils.Tests.dll -noshadow -xml tests/results/results.xml "$@" || status=$?
+    [ $status -ne 124 ] && break
+done
+exit $status
